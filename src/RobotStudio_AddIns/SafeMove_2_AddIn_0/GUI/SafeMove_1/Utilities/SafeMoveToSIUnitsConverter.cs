@@ -1,0 +1,88 @@
+namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
+{
+    using SafeMoveConfigurations;
+    using System;
+
+    internal static class SafeMoveToSIUnitsConverter
+    {
+        public static double ConvertJointValueToSI(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value)
+        {
+            if (!mechanicalUnitGroup.ContainsJoint(jointId))
+            {
+                return value;
+            }
+
+            if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
+            {
+                return UnitConverter.ConvertDegreesToRadians(value);
+            }
+            return UnitConverter.ConvertMilliMeterToMeter(value);
+        }
+
+        public static double ConvertSIJointValueToSafeMove(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value, bool roundOfToFloat = true)
+        {
+            if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
+            {
+                double retVal = UnitConverter.ConvertRadiansToDegrees(value);
+                if (roundOfToFloat)
+                {
+                    retVal = RoundToFloat(retVal);
+                }
+                return retVal;
+            }
+            return UnitConverter.ConvertMeterToMilliMeter(value);
+        }
+
+        internal static double ConvertSISpeedToSafeMove(double speed)
+        {
+            return speed * 1000.0;
+        }
+
+        internal static double ConvertSafeMoveSpeedToSI(double speed)
+        {
+            return speed / 1000.0;
+        }
+
+        internal static double ConvertSafeMoveJointSpeedToSI(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed)
+        {
+            if (!mechanicalUnitGroup.ContainsJoint(jointId))
+            {
+                return speed;
+            }
+
+            if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
+            {
+                return UnitConverter.ConvertDegreesToRadians(speed);
+            }
+            return ConvertSafeMoveSpeedToSI(speed);
+        }
+
+        internal static double ConvertSIJointSpeedToSafeMove(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed , bool roundOfToFloat=true)
+        {
+            if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
+            {
+                double retVal = UnitConverter.ConvertRadiansToDegrees(speed);
+                if (roundOfToFloat)
+                {
+                    return RoundToFloat(retVal);
+                }
+                return retVal;
+            }
+            return ConvertSISpeedToSafeMove(speed);
+        }
+
+        internal static double? ConvertSafeMoveSpeedToSI(double? minSpeed)
+        {
+            if (minSpeed.HasValue && minSpeed.HasValue)
+            {
+                return ConvertSafeMoveSpeedToSI(minSpeed.Value);
+            }
+            return null;
+        }
+
+        internal static double RoundToFloat(double value)
+        {
+            return Math.Round(value, 9);
+        }
+    }
+}

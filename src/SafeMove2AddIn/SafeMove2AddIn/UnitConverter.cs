@@ -1,0 +1,48 @@
+namespace SafeMove2AddIn
+{
+    /// <summary>
+    /// Helper class with unit converting functions.
+    /// </summary>
+    internal static class UnitConverter
+    {
+        /// <summary>
+        /// Converts degrees into radians.
+        /// </summary>
+        /// <param name="degrees">The degrees.</param>
+        /// <returns>Radians.</returns>
+        public static double ConvertDegreesToRadians(double degrees)
+        {
+            return degrees * System.Math.PI / 180;
+        }
+
+        /// <summary>
+        /// Converts radians into degrees.
+        /// </summary>
+        /// <param name="radians">The radians.</param>
+        /// <returns>Degrees.</returns>
+        public static double ConvertRadiansToDegrees(double radians)
+        {
+            return radians * 180 / System.Math.PI;
+        }
+
+        /// <summary>
+        /// Converts millimeter to meter.
+        /// </summary>
+        /// <param name="mm">The mm.</param>
+        /// <returns>The meter value.</returns>
+        public static double ConvertMilliMeterToMeter(double mm)
+        {
+            return mm / 1000;
+        }
+
+        /// <summary>
+        /// Converts meter to millimeter.
+        /// </summary>
+        /// <param name="m">The m.</param>
+        /// <returns>The millimeter value.</returns>
+        public static double ConvertMeterToMilliMeter(double m)
+        {
+            return m * 1000;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using ABB.Robotics.RobotStudio;
+using SafeMoveCommon.Events;
+using System;
+using System.Collections.Generic;
+
+namespace SafeMove2AddIn.ELog.SafeMove1
+{
+    internal class ELogLogger : IDisposable
+    {
+        private readonly ElogProvider elogProvider;
+
+        public ELogLogger(ElogProvider elogProvider)
+        {
+            this.elogProvider = elogProvider;
+            this.LoggMessages(elogProvider.SafeMoveELogMessages);
+            elogProvider.SafeMoveELogMessages.Added += this.SafeMoveELogMessages_Added;
+        }
+
+        public void Dispose()
+        {
+            this.elogProvider.SafeMoveELogMessages.Added -= this.SafeMoveELogMessages_Added;
+        }
+
+        private void SafeMoveELogMessages_Added(object sender, ListEventArgs<RobotStudio.Services.RobApi.RobEventLogMessageEx> e)
+        {
+            this.LoggMessages(e.Items);
+        }
+
+        private void LoggMessages(IEnumerable<RobotStudio.Services.RobApi.RobEventLogMessageEx> messages)
+        {
+            foreach (RobotStudio.Services.RobApi.RobEventLogMessageEx message in messages)
+            {
+                this.LogMessage(message);
+            }
+        }
+
+        private void LogMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message)
+        {
+            if (this.elogProvider.Connection.IsConnected)
+            {
+                if (message.OriginalMessage.Type == RobotStudio.Services.RobApi.RobEventLogMessageType.Error)
+                {
+                    Logger.AddMessage(new LogMessage(message.Description, LogMessageSeverity.Error));
+                }
+                else if (message.OriginalMessage.Type == RobotStudio.Services.RobApi.RobEventLogMessageType.Warning)
+                {
+                    Logger.AddMessage(new LogMessage(message.Description, LogMessageSeverity.Warning));
+                }
+                else
+                {
+                    Logger.AddMessage(new LogMessage(message.Description, LogMessageSeverity.Information));
+                }
+            }
+        }
+    }
+}
