@@ -20,6 +20,11 @@ namespace SafeMove2AddIn.GUI
 			this.compatibleDataModels = new HashSet<Type>(compatibleDataModels);
 		}
 
+		public SafeFunctionEditActionBase(params Type[] compatibleDataModels)
+			: this((IEnumerable<Type>)compatibleDataModels)
+		{
+		}
+
 		public string CanNotPasteReason { get; protected set; }
 		public string CanNotCutReason { get; protected set; }
 		public string CanNotCopyReason { get; protected set; }

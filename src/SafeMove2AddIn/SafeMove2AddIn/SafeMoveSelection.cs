@@ -60,7 +60,7 @@ namespace SafeMove2AddIn
         /// <remarks>
         /// The event will only be triggered when the selection actually changes.
         /// </remarks>
-        public static void SetSelection(object newSelection, SelectionReason reason)
+        public static void SetSelection(object newSelection, SelectionReason reason = SelectionReason.Unknown)
         {
             if (newSelection != selectedObject)
             {

@@ -6,11 +6,16 @@ namespace SafeMove2AddIn
     internal static class UnitConverter
     {
         /// <summary>
+        /// Millimeters per meter.
+        /// </summary>
+        public const double MM_PER_METER = 1000.0;
+
+        /// <summary>
         /// Converts degrees into radians.
         /// </summary>
         /// <param name="degrees">The degrees.</param>
         /// <returns>Radians.</returns>
-        public static double ConvertDegreesToRadians(double degrees)
+        public static double ConvertDegreesToRadians(this double degrees)
         {
             return degrees * System.Math.PI / 180;
         }

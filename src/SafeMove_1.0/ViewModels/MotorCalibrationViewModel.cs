@@ -176,7 +176,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             return $"{motorCalibrationFileBaseName}{MechanicalUnitGroup.DriveModuleId}{motorCalibrationFileExtension}";
         }
 
-        private async Task<Motor> ReadMotorCalibrationFromSafetyController(SafetyControllerConfigurationViewModel controller)
+        private async Task<Motor> ReadMotorCalibrationFromSafetyController(SafeMoveBase.ViewModels.SafetyControllerConfigurationViewModel controller)
         {
             var calibsFileName = GetCalibrationFileName();
             if (await SafetyControllerFileTransfer.FileExists(controller, calibsFileName))
@@ -202,7 +202,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             return null;
         }
 
-        private async Task<bool> WriteMotorCalibrationToSafetyController(SafetyControllerConfigurationViewModel controller, Motor motor)
+        private async Task<bool> WriteMotorCalibrationToSafetyController(SafeMoveBase.ViewModels.SafetyControllerConfigurationViewModel controller, Motor motor)
         {
             var tempPath = System.IO.Path.GetTempFileName();
             try

@@ -4,6 +4,7 @@ using RobotStudio.Services.RobApi;
 using SafeMove2AddIn.ELog;
 using SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels;
 using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels;
+using MechanicalUnitGroupViewModel = SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels.MechanicalUnitGroupViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -29,7 +29,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
     //IDs not used for any SafeMove zones.
     public IEnumerable<int> AvailableIds
     {
-      get { return Enumerable.Range(MechanicalUnitGroup.NumberingSystem.ZoneNumbering.Offset, MechanicalUnitGroup.NumberingSystem.ZoneNumbering.Count).Where(x => ! MechanicalUnitGroup.SupervisedToolZones.Zones.Select(zone => zone.Id).Contains(x) || x == Id); }
+      get { return Enumerable.Range(MechanicalUnitGroup.NumberingSystem.ZoneNumbering.Offset, MechanicalUnitGroup.NumberingSystem.ZoneNumbering.Count).Where(x => ! ((MechanicalUnitGroupViewModel)MechanicalUnitGroup).SupervisedToolZones.Zones.Select(zone => zone.Id).Contains(x) || x == Id); }
     }
 
     public ActivationSignalConnectionViewModel ActivationFunction { get; protected set; }
@@ -72,7 +72,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
     protected override void ChangeId(int id, int value)
     {
-      MechanicalUnitGroup.SupervisedToolZones.Zones.ChangeId(id, value);
+      ((MechanicalUnitGroupViewModel)MechanicalUnitGroup).SupervisedToolZones.Zones.ChangeId(id, value);
     }
 
     public SupervisedToolZoneViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, int id, double top, double bottom, IEnumerable<Vector2D> points) :

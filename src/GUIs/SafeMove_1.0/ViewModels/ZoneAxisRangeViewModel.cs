@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 {
-  internal class ZoneAxisRangeViewModel : AxesRangeViewModel
+  internal class ZoneAxisRangeViewModel : SafeMoveBase.ViewModels.AxesRangeViewModel
   {
     public ZoneAxisRangeViewModel(IUndoableObject undoRedoParent, MechanicalUnitGroupViewModel mechanicalUnitGroup)
       : base(undoRedoParent, mechanicalUnitGroup, -1, false, true)

@@ -17,6 +17,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.RibbonGroups
 	using SafeMoveCommon.Geometries;
 	using SafeMoveCommon.GUI;
 	using SafeMoveCommon.Math;
+	using MechanicalUnitGroupViewModel = SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels.MechanicalUnitGroupViewModel;
 
 	internal class RibbonGroupAutoGenerateFromSimulation : SafeMoveBase.RibbonGroups.RibbonGroupAutoGenerateFromSimulation<MechanicalUnitGroupViewModel>
 	{

@@ -143,7 +143,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             return false;
         }
 
-        protected async override Task<JointViewModel> CreateJoint(JointLimitViewModel jointLimit)
+        protected async override Task<SafeMoveBase.ViewModels.JointViewModel> CreateJoint(SafeMoveBase.ViewModels.JointLimitViewModel jointLimit)
         {
             var joint = new JointViewModel(
                 MechanicalUnitGroup, this, jointLimit, errors, warnings);

@@ -29,7 +29,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         internal static async Task<GUI.SafeMoveBase.ViewModels.RobotViewModel> CreateEmptyRobot(
             RobControllerConnection connection, MechanicalUnitGroupViewModel mechanicalUnitGroupViewModel, string name, string mechanicalUnitName)
         {
-            var robot = new RobotViewModel(mechanicalUnitGroupViewModel, mechanicalUnitName, name, overrideElbowOffset: true);
+            var robot = new RobotViewModel(mechanicalUnitGroupViewModel, name, mechanicalUnitName, overrideElbowOffset: true);
             await robot.ReadCFGValues(connection);
 
             return robot;
@@ -77,11 +77,11 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
                 this.warnings.ValidateParamter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitLowerBound_Format, jointLimitCFG.JointId),
-                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.LowerBound, fractionDigits: false),
+                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.LowerBound, roundOfToFloat: false),
                     jointLimitDataModel.Lower_Bound);
                 this.warnings.ValidateParamter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitUpperBound_Format, jointLimitCFG.JointId),
-                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.UpperBound, fractionDigits: false),
+                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.UpperBound, roundOfToFloat: false),
                     jointLimitDataModel.Upper_Bound);
             }
         }
@@ -245,7 +245,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
     class SafeToolZoneViewModel : GUI.SafeMoveBase.ViewModels.SafeToolZoneViewModel
     {
-        public SafeToolZoneViewModel(IUndoableObject undoRedoParent, MechanicalUnitGroupViewModel mechanicalUnitGroup, ZoneViewModel zone, bool allowInside, bool? includeRobot)
+        public SafeToolZoneViewModel(IUndoableObject undoRedoParent, MechanicalUnitGroupViewModel mechanicalUnitGroup, ZoneViewModel zone, bool allowInside, bool? includeRobot = null)
             : base(undoRedoParent, mechanicalUnitGroup, zone, allowInside, includeRobot)
         {
         }

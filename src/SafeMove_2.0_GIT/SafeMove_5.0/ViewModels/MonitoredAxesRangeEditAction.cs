@@ -37,7 +37,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             MValueSet mValueSet = dataModel as MValueSet;
             if (mValueSet != null)
             {
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateMonitoredAxesRange(new_id, mValueSet);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateMonitoredAxesRange(new_id, mValueSet);
             }
 
             ToolZoneValueSet valueSet = dataModel as ToolZoneValueSet;
@@ -56,7 +56,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         UpperLimit = r.UpperLimit,
                     }).ToArray()
                 };
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateMonitoredAxesRange(new_id, mValueSet);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateMonitoredAxesRange(new_id, mValueSet);
             }
 
             return null;
@@ -95,7 +95,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             ToolZoneValueSet valueSet = dataModel as ToolZoneValueSet;
             if (valueSet != null)
             {
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateSupervisedAxesRange(new_id, valueSet);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateSupervisedAxesRange(new_id, valueSet);
             }
 
             MValueSet mValueSet = dataModel as MValueSet;
@@ -114,7 +114,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         UpperLimit = r.UpperLimit,
                     }).ToArray()
                 };
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateSupervisedAxesRange(new_id, valueSet);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateSupervisedAxesRange(new_id, valueSet);
             }
             return null;
         }
@@ -153,7 +153,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             MZone mZone = dataModel as MZone;
             if (mZone != null)
             {
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateMonitoredToolZone(new_id, mZone);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateMonitoredToolZone(new_id, mZone);
             }
             Zone zone = dataModel as Zone;
             if (zone != null)
@@ -197,7 +197,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         MVect_Z = zone.ToolOrient.Vect_Z,
                     };
                 }
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateMonitoredToolZone(new_id, mZone);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateMonitoredToolZone(new_id, mZone);
             }
             return null;
         }
@@ -236,7 +236,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             Zone zone = dataModel as Zone;
             if (zone != null)
             {
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateSupervisedToolZone(new_id, zone);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateSupervisedToolZone(new_id, zone);
             }
             MZone mZone = dataModel as MZone;
             if (mZone != null)
@@ -279,7 +279,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         Vect_Z = mZone.MToolOrient.MVect_Z,
                     };
                 }
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateSupervisedToolZone(new_id, zone);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateSupervisedToolZone(new_id, zone);
             }
 
             return null;
@@ -322,7 +322,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             int new_id;
             if (targetCollection.MechanicalUnitGroup.Tools.Items.TryGetAvailableId(out new_id))
             {
-                return targetCollection.MechanicalUnitGroup.ConfigurationFactory.CreateTool(new_id, pose);
+                return ((ConfigurationFactory)targetCollection.MechanicalUnitGroup.ConfigurationFactory).CreateTool(new_id, pose);
             }
             else
             {

@@ -170,6 +170,19 @@ namespace SafeMove2AddIn.GUI.SafeMove_1
 			mechanicalUnitGroups[driveModuleId] = mechanicalUnitGroup;
 		}
 
+		protected override async Task<SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel> CreateEmptyMechanicalUnitGroup(RobControllerConnection connection, int driveModuleId)
+		{
+			SafeMoveVersion version;
+			if (!driveModuleHighestSafeMoveVersionMap.TryGetValue(driveModuleId, out version))
+			{
+				version = SafeMoveVersion.MIN_VAL;
+			}
+
+			return (version == SafeMoveVersion.MIN_VAL) ?
+				await MechanicalUnitGroupViewModel.CreateEmptyMechanicalUnitGroup(connection, this, driveModuleId) :
+				await SafeMove_1._1.ViewModels.MechanicalUnitGroupViewModel.CreateEmptyMechanicalUnitGroup(connection, this, driveModuleId);
+		}
+
 		internal bool IsVersionSupported(SafeMoveVersion version, int driveModuleId)
 		{
 			if (driveModuleHighestSafeMoveVersionMap.TryGetValue(driveModuleId, out SafeMoveVersion highestSafeMoveVersion))

@@ -1,6 +1,7 @@
 namespace SafeMove2AddIn.GUI.ViewModels
 {
     using ABB.Robotics.RobotStudio.UI;
+    using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels;
     using SafeMove2AddIn.GUI.Translation;
     using SafeMove2AddIn.Images;
     using SafeMoveCommon.Collections;

@@ -1,4 +1,4 @@
-namespace SafeMove2AddIn.GUI.ViewModels
+namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 {
     using ABB.Robotics.RobotStudio.UI;
     using SafeMoveCommon.Collections;

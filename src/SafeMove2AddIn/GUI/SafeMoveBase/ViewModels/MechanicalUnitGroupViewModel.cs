@@ -3,6 +3,7 @@ using ABB.Robotics.RobotStudio.Stations;
 using ABB.Robotics.RobotStudio.UI;
 using ValleTia.GUISupport;
 using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities;
+using SafeMove2AddIn.GUI.ViewModels;
 using SafeMoveAlgorithms;
 using SafeMoveCommon;
 using SafeMoveCommon.Collections;
@@ -12,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RobotStudio.Services.RobApi.Desktop;
+using WpfTreeNode = ABB.Robotics.RobotStudio.UI.WpfTreeNode;
 
 namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 {

@@ -19,7 +19,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
     {
         public bool IncludeLockedJoints { get; private set; }
 
-        public JointNumberRange(int start, int count, bool includeLockedJoints)
+        public JointNumberRange(int start, int count, bool includeLockedJoints = false)
             :base(start, count)
         {
             IncludeLockedJoints = includeLockedJoints;

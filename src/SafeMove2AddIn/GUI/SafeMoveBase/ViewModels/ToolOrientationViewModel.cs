@@ -93,7 +93,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                 if (tolerance != value)
                 {
                     Backup(TranslatableStrings.Instance.UNDO_Edit_Tolerance);
-                    tolerance = Utilities.LimitValue(0, Math.PI, value);
+                    tolerance = SafeMoveCommon.Utilities.LimitValue(0, Math.PI, value);
                     OnPropertyChanged("Tolerance");
                 }
             }
@@ -303,7 +303,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             set
             {
                 Backup(TranslatableStrings.Instance.UNDO_Edit_MaxSpeed);
-                maxSpeed = Utilities.LimitValue(LowerMaxSpeedBound, UpperMaxSpeedBound, value);
+                maxSpeed = SafeMoveCommon.Utilities.LimitValue(LowerMaxSpeedBound, UpperMaxSpeedBound, value);
                 OnPropertyChanged("MaxSpeed");
             }
         }
@@ -321,7 +321,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
                 if (value != null)
                 {
-                    minSpeed = Utilities.LimitValue(LowerMinSpeedBound, UpperMinSpeedBound, (double)value);
+                    minSpeed = SafeMoveCommon.Utilities.LimitValue(LowerMinSpeedBound, UpperMinSpeedBound, (double)value);
                 }
                 else
                 {

@@ -67,7 +67,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
                 };
 
             Plane plane = new Plane(pointsOnPlane[0], pointsOnPlane[1], pointsOnPlane[2]);
-            if (plane.Intersect(ray.origin, ray.direction * 1e7, out intersectionPoint))
+            if (plane.Intersect(ray.origin, ray.origin + ray.direction * 1e7, out intersectionPoint))
             {
                 Vector3 intersectionInTaskFrame = WorldPointToTaskFrame(robotMechanism, intersectionPoint);
                 intersectionPoint2D = new Vector2D(intersectionInTaskFrame.x, intersectionInTaskFrame.y);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using ABB.Robotics.Math;
-using RobotStudio.API.Internal.QuantityEx;
+using static RobotStudio.API.Internal.QuantityEx;
 using SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.EditNodes;
 using SafeMove2AddIn.GUI.SafeMoveBase._3DView.GraphicGenerators;
 using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels;

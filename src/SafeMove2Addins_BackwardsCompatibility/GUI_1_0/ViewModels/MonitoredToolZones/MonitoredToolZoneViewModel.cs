@@ -3,7 +3,6 @@ using SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels.Activation;
 using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels;
 using SafeMove2AddIn.GUI.SafeMove_1.Utilities;
 using SafeMove2AddIn.GUI.SafeMove_1.Visualization;
-using SafeMove2AddIn.GUI.SafeMove_1.ViewModels.MonitoredToolZones.ViewProviders;
 using SafeMove2AddIn.GUI.Translation;
 using SafeMove2AddIn.GUI.Translation.Headers;
 using SafeMove2AddIn.Images;

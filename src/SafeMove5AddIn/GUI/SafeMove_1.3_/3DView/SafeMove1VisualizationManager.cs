@@ -83,7 +83,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView
             
         }
 
-        private void AxesRanges_Added(IEnumerable<AxesRangeViewModel> items, Color color)
+        private void AxesRanges_Added(IEnumerable<SafeMoveBase.ViewModels.AxesRangeViewModel> items, Color color)
         {
             ViewModelAdded(items, v => new AxesRangeGeometry(v, colorSchema[v.Id - v.MechanicalUnitGroup.NumberingSystem.AxesRangeNumbering.Offset], Color.White, 0.5));
         }
@@ -104,7 +104,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView
 
             ViewModelAdded(items.Select(z => z.SafeToolZone), v => new ToolPositionSupervisionGeometry(v, borderColor, DefaultColors.SafeToolZoneSelected, 5));
             ViewModelAdded(items.Select(z => z.SafeToolSpeed), v => new ToolSpeedLimitGeometry(v, 3));
-            ViewModelAdded(items.Select(z => z.ToolOrientation), v => new ToolOrientationGeometry(v));
+            ViewModelAdded(items.Select(z => z.ToolOrientation), v => new Geometries.ToolOrientationGeometry(v));
             ViewModelAdded(items.Select(z => z.AxesRange), v => new AxesRangeGeometry(v));
         }
 
@@ -115,7 +115,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView
             ViewModelAdded(items.Select(z => z.SafeToolZone), v => new ToolPositionSupervisionGeometry(v, borderColor, DefaultColors.SafeToolZoneSelected, 5));
 
             ViewModelAdded(items.Select(z => z.SafeToolSpeed), v => new ToolSpeedLimitGeometry(v, 3));
-            ViewModelAdded(items.Select(z => z.ToolOrientation), v => new ToolOrientationGeometry(v));
+            ViewModelAdded(items.Select(z => z.ToolOrientation), v => new Geometries.ToolOrientationGeometry(v));
             ViewModelAdded(items.Select(z => z.AxesRange), v => new AxesRangeGeometry(v));
         }
     }

@@ -9,7 +9,7 @@ namespace SafeMove2AddIn.ELog.NGACSafety
         {
         }
 
-        protected override void ParseMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message)
+        protected override void ParseMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message)
         {
             if (message == null
                 || message.OriginalMessage.Arguments == null

@@ -34,7 +34,7 @@ namespace SafeMove2AddIn.ELog.NGACSafety
             this.ToolGeometryId = toolGeometryId;
         }
 
-        public static bool TryCreateFromMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message,
+        public static bool TryCreateFromMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message,
             int driveModuleId, string systemName, Guid systemId, out PTSViolation result)
         {
             result = null;

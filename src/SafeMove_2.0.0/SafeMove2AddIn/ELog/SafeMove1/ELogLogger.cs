@@ -21,20 +21,20 @@ namespace SafeMove2AddIn.ELog.SafeMove1
             this.elogProvider.SafeMoveELogMessages.Added -= this.SafeMoveELogMessages_Added;
         }
 
-        private void SafeMoveELogMessages_Added(object sender, ListEventArgs<RobotStudio.Services.RobApi.RobEventLogMessageEx> e)
+        private void SafeMoveELogMessages_Added(object sender, ListEventArgs<SafeMove2AddIn.ELog.RobEventLogMessageEx> e)
         {
             this.LoggMessages(e.Items);
         }
 
-        private void LoggMessages(IEnumerable<RobotStudio.Services.RobApi.RobEventLogMessageEx> messages)
+        private void LoggMessages(IEnumerable<SafeMove2AddIn.ELog.RobEventLogMessageEx> messages)
         {
-            foreach (RobotStudio.Services.RobApi.RobEventLogMessageEx message in messages)
+            foreach (SafeMove2AddIn.ELog.RobEventLogMessageEx message in messages)
             {
                 this.LogMessage(message);
             }
         }
 
-        private void LogMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message)
+        private void LogMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message)
         {
             if (this.elogProvider.Connection.IsConnected)
             {

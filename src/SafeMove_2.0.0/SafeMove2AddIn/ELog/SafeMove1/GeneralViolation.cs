@@ -7,7 +7,7 @@ namespace SafeMove2AddIn.ELog.SafeMove1
     /// </summary>
     internal class GeneralViolation : ViolationBase
     {
-        public GeneralViolation(RobotStudio.Services.RobApi.RobEventLogMessageEx message, int driveModuleId,
+        public GeneralViolation(SafeMove2AddIn.ELog.RobEventLogMessageEx message, int driveModuleId,
             string mechanicalUnitName, string systemName, Guid systemId) :
             base(message.OriginalMessage.SeqNo, driveModuleId, mechanicalUnitName, systemName,
                 systemId, message.OriginalMessage.TimeStamp,

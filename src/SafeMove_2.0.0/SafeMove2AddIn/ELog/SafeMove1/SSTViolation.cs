@@ -27,7 +27,7 @@ namespace SafeMove2AddIn.ELog.SafeMove1
             this.JointId = jointId;
         }
 
-        public static bool TryCreateFromMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message,
+        public static bool TryCreateFromMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message,
             int driveModuleId, string systemName, Guid systemId, out SSTViolation result)
         {
             result = null;

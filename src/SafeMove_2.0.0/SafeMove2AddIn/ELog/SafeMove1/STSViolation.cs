@@ -28,7 +28,7 @@ namespace SafeMove2AddIn.ELog.SafeMove1
             this.Cause = cause;
         }
 
-        public static bool TryCreateFromMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message,
+        public static bool TryCreateFromMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message,
             int driveModuleId, string systemName, Guid systemId, out STSViolation result)
         {
             result = null;

@@ -52,7 +52,7 @@ namespace SafeMove2AddIn.ELog.SafeMove1
             this.ToolId = toolId;
         }
 
-        public static bool TryCreateFromMessage(RobotStudio.Services.RobApi.RobEventLogMessageEx message,
+        public static bool TryCreateFromMessage(SafeMove2AddIn.ELog.RobEventLogMessageEx message,
             int driveModuleId, string systemName, Guid systemId, out STZViolation result)
         {
             result = null;

@@ -5,7 +5,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
 
     internal static class SafeMoveToSIUnitsConverter
     {
-        public static double ConvertJointValueToSI(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value)
+        public static double ConvertJointValueToSI(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value)
         {
             if (!mechanicalUnitGroup.ContainsJoint(jointId))
             {
@@ -19,7 +19,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return UnitConverter.ConvertMilliMeterToMeter(value);
         }
 
-        public static double ConvertSIJointValueToSafeMove(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value, bool roundOfToFloat = true)
+        public static double ConvertSIJointValueToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value, bool roundOfToFloat = true)
         {
             if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
             {
@@ -33,7 +33,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return UnitConverter.ConvertMeterToMilliMeter(value);
         }
 
-        internal static double ConvertSISpeedToSafeMove(double speed)
+        internal static double ConvertSISpeedToSafeMove(this double speed)
         {
             return speed * 1000.0;
         }
@@ -43,7 +43,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return speed / 1000.0;
         }
 
-        internal static double ConvertSafeMoveJointSpeedToSI(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed)
+        internal static double ConvertSafeMoveJointSpeedToSI(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed)
         {
             if (!mechanicalUnitGroup.ContainsJoint(jointId))
             {
@@ -57,7 +57,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return ConvertSafeMoveSpeedToSI(speed);
         }
 
-        internal static double ConvertSIJointSpeedToSafeMove(SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed , bool roundOfToFloat=true)
+        internal static double ConvertSIJointSpeedToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed , bool roundOfToFloat=true)
         {
             if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
             {

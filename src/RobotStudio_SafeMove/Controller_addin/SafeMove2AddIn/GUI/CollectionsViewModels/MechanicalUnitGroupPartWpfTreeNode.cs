@@ -1,5 +1,6 @@
 using SafeMove2AddIn.GUI.Translation;
 using SafeMoveCommon;
+using SafeMoveCommon.UndoRedo;
 using System;
 
 using System.Collections.Generic;
@@ -10,6 +11,8 @@ using SafeMove2AddIn.GUI.Utilities;
 
 namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 {
+    using UI = ABB.Robotics.RobotStudio.UI;
+
     /// <summary>
     /// Provides a class that can inherit from this to access the MechanicalUnitGroup easily at the expense of building a MechanicalUnitGroupWpfTreeNode for each leaf of tree.
     /// </summary>

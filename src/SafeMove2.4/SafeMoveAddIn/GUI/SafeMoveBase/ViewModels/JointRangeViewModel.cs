@@ -39,7 +39,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             set
             {
                 this.Backup(TranslatableStrings.Instance.UNDO_Edit_LowerLimit);
-                this.lowerLimit = Utilities.LimitValue(this.jointLimit.LowerBound, this.UpperLimit, value);
+                this.lowerLimit = SafeMoveCommon.Utilities.LimitValue(this.jointLimit.LowerBound, this.UpperLimit, value);
                 OnPropertyChanged("LowerLimit");
             }
 
@@ -58,7 +58,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             set
             {
                 this.Backup(TranslatableStrings.Instance.UNDO_Edit_UpperLimit);
-                this.upperLimit = Utilities.LimitValue(this.LowerLimit, this.jointLimit.UpperBound, value);
+                this.upperLimit = SafeMoveCommon.Utilities.LimitValue(this.LowerLimit, this.jointLimit.UpperBound, value);
                 OnPropertyChanged("UpperLimit");
             }
         }

@@ -8,5 +8,6 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
         Single = 0,
         ErrorModel = 1,
         GeneralKinematics = 2,
+        Robot = GeneralKinematics,
     }
 }

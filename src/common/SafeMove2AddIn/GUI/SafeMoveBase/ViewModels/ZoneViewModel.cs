@@ -159,7 +159,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             set
             {
                 Backup(TranslatableStrings.Instance.UNDO_Edit_Top);
-                top = Utilities.LimitValue(Bottom + minHeight, double.MaxValue, value);
+                top = SafeMoveCommon.Utilities.LimitValue(Bottom + minHeight, double.MaxValue, value);
                 OnPropertyChanged("Top");
                 OnPropertyChanged("Height");
 
@@ -174,7 +174,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             set
             {
                 Backup(TranslatableStrings.Instance.UNDO_Edit_Bottom);
-                bottom = Utilities.LimitValue(double.MinValue, Top - minHeight, value);
+                bottom = SafeMoveCommon.Utilities.LimitValue(double.MinValue, Top - minHeight, value);
                 OnPropertyChanged("Bottom");
                 OnPropertyChanged("Height");
 

@@ -39,7 +39,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 			set
 			{
 				Backup( TranslatableStrings.Instance.UNDO_SafeBrakeRampStartSpeedOffset );
-				startSpeedOffset = Utilities.LimitValue( 0, 1.0, value );
+				startSpeedOffset = SafeMoveCommon.Utilities.LimitValue( 0, 1.0, value );
 				OnPropertyChanged( "StartSpeedOffset" );
 			}
 		}
@@ -187,7 +187,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 				RobotSerialNumberLowPart = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT_SERIAL_NUMBER", Name, "robot_serial_number_low_part", String.Empty, TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberLowPart );
 				RobotSerialNumberHighPart = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT_SERIAL_NUMBER", Name, "robot_serial_number_high_part", String.Empty, TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberHighPart );
 
-				string robotJoint3Name = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT", Name, "use_joint_2", null, TranslatableStrings.Instance.Text_CFGParameter_ElbowJointId );
+				string robotJoint3Name = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT", Name, "use_joint_2", (string)null, TranslatableStrings.Instance.Text_CFGParameter_ElbowJointId );
 				if (String.IsNullOrEmpty( robotJoint3Name ))
 				{
 					elbowJointId = 3;
@@ -202,7 +202,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 					default( Vector3 ),
 					TranslatableStrings.Instance.Text_CFGParameter_ElbowOffset );
 
-				MovedBy = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT", Name, "base_frame_coordinated", null, TranslatableStrings.Instance.Text_CFGParameter_BaseFrameCoordinated );
+				MovedBy = await errors.TryGetAttributeValueWithErrorHandling( connection, "MOC", "ROBOT", Name, "base_frame_coordinated", (string)null, TranslatableStrings.Instance.Text_CFGParameter_BaseFrameCoordinated );
 
 				Matrix4 base_frame = await errors.ReadCFGWithErrorHandling( () => connection.Configuration.GetMatrix4( "ROBOT", Name ), Matrix4.Identity, TranslatableStrings.Instance.Text_CFGParameter_Baseframe );
 				BaseFrame = new MatrixViewModel( this, base_frame, MechanicalUnitGroup.TaskFrameRefCoordSys, new SafeMoveRefCoordSysEx( MechanicalUnitGroup ), null, true );

@@ -23,6 +23,8 @@ using System.Security.Policy;
 
 namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 {
+    using UI = ABB.Robotics.RobotStudio.UI;
+
     internal class TreeNodeSetViewModel<T> : TreeNodeCollectionViewModel<T>, IHasSafeFunctionSet<T> where T : UI.WpfTreeNode, IDisposable, ISafeFunctionSetItem
     {
         public SafeFunctionSet<T> Items { get; private set; }

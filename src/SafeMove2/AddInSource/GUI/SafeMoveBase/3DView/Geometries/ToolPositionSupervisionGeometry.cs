@@ -82,7 +82,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             if (tps != null && tps.Zone != null)
             {
                 ZoneGeometry geometry;
-                if(TryGetGeometry<ZoneGeometry>(tps.Zone, out geometry))
+                if(TrackedSafetyGeometryBase.TryGetGeometry<ZoneGeometry>(tps.Zone, out geometry))
                 {
                     geometry.DetachGeometry(this, true);
                 }

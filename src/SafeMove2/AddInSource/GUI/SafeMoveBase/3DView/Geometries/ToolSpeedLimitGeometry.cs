@@ -11,7 +11,6 @@ using SafeMove2AddIn.GUI.Translation;
 
 namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 {
-    public enum SignType { MaximumSpeed, MinimumSpeed }
     class ToolSpeedLimitGeometry
                     : ZoneDecalSafetyGeometryBase        
     {

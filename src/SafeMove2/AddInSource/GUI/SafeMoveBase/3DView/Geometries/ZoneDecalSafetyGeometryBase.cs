@@ -60,7 +60,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         {
             ZoneGeometry geometry;
             if (zone != null && decal != null
-                && TryGetGeometry<ZoneGeometry>(zone, out geometry))
+                && TrackedSafetyGeometryBase.TryGetGeometry<ZoneGeometry>(zone, out geometry))
             {
                 geometry.AddDecal(decalsTag, decal);
             }
@@ -69,7 +69,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         {
             ZoneGeometry geometry;
             if (zone != null && decal != null
-                && TryGetGeometry<ZoneGeometry>(zone, out geometry))
+                && TrackedSafetyGeometryBase.TryGetGeometry<ZoneGeometry>(zone, out geometry))
             {
                 geometry.RemoveDecal(decalsTag, decal);
             }
@@ -78,7 +78,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         private void SetupZone()
         {
             ZoneGeometry geometry;
-            if (zone != null && TryGetGeometry<ZoneGeometry>(zone, out geometry))
+            if (zone != null && TrackedSafetyGeometryBase.TryGetGeometry<ZoneGeometry>(zone, out geometry))
             {
                 geometry.AttachGeometry(this);
             }

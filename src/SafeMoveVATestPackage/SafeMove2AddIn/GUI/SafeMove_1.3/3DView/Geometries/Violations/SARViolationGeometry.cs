@@ -10,6 +10,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView.Geometries.Violations
     using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels;
 
     using ABB.Robotics.RobotStudio.Stations;
+    using ABB.Robotics.RobotStudio.Stations.Forms;
 
     using MechanicalUnitGroupViewModel = SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels.MechanicalUnitGroupViewModel;
 

@@ -6,6 +6,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView.Geometries.Violations
 {
     using ABB.Robotics.Math;
     using ABB.Robotics.RobotStudio.Stations;
+    using ABB.Robotics.RobotStudio.Stations.Forms;
 
     using SafeMove2AddIn.ELog.SafeMove1;
     using SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels;

@@ -54,7 +54,7 @@ using SafeMoveConfigurations.Versions._1;
 
         /// <remarks>Do not use; use <see cref="CreateEmptyRobot"/> instead.</remarks>
         protected RobotViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, string name, string mechanicalUnitName)
-                    : base(mechanicalUnitGroup, name,  mechanicalUnitName, initializeActivationDomain: false)
+                    : base(mechanicalUnitGroup, name,  mechanicalUnitName, overrideElbowOffset: false)
         {
         }
 

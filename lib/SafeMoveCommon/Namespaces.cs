@@ -1,0 +1,11 @@
+namespace SafeMoveCommon.Controllers { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Projects.Safety { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Miscellaneous { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.MVVM { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Drawables { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Drawables.PickingObjects { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Data { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.ConflictDetection { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Configuration { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.Aspects { internal static class NamespaceMarker { } }
+namespace SafeMoveCommon.GUI.Collections { internal static class NamespaceMarker { } }

@@ -1,0 +1,90 @@
+// Stand-in for RobotStudio's SDK: the controller's RAPID symbols and data values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using ABB.Robotics.Controllers.RapidDomain;
+
+namespace RobotStudio.Services.RobApi
+{
+    public enum RobSymbolSearchMethod
+    {
+        Default
+    }
+
+    public enum RobSymbolType
+    {
+        Constant
+    }
+
+    public class RobSymbolSearchProperties
+    {
+        public string DataType { get; set; }
+        public bool GlobalVisibility { get; set; }
+        public bool Recursive { get; set; }
+        public RobSymbolSearchMethod SearchMethod { get; set; }
+        public RobSymbolType SymbolTypes { get; set; }
+        public string Url { get; set; }
+    }
+
+    /// <summary>A RAPID symbol, e.g. Url "/RAPID/T_ROB1/Module1/tool1", DataType "tooldata"; Name is the last Url part.</summary>
+    public class RobSymbol
+    {
+        public string Url { get; set; }
+        public string DataType { get; set; }
+        public string Name => Url.Substring(Url.LastIndexOf('/') + 1);
+    }
+
+    public class RobRapidChangeData
+    {
+    }
+
+    public class RobRapidDomain
+    {
+        private readonly RobControllerConnection connection;
+        private readonly List<Action<RobControllerConnection, RobRapidChangeData>> subscribers = new List<Action<RobControllerConnection, RobRapidChangeData>>();
+
+        internal RobRapidDomain(RobControllerConnection connection) { this.connection = connection; }
+
+        public List<RobSymbol> Symbols { get; } = new List<RobSymbol>();
+
+        /// <summary>The RAPID modules (PC SDK view) of the controller's tasks.</summary>
+        public List<Module> Modules { get; } = new List<Module>();
+
+        /// <summary>Symbols whose Url starts with props.Url and whose data type is props.DataType (when given).</summary>
+        public Task<RobSymbol[]> SearchSymbols(RobSymbolSearchProperties props)
+        {
+            return Task.FromResult(Symbols.Where(s =>
+                (props.Url == null || s.Url.StartsWith(props.Url, StringComparison.OrdinalIgnoreCase))
+                && (props.DataType == null || string.Equals(s.DataType, props.DataType, StringComparison.OrdinalIgnoreCase))).ToArray());
+        }
+
+        public Task SubscribeOnChange(Action<RobControllerConnection, RobRapidChangeData> callback)
+        {
+            subscribers.Add(callback);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Host side: reports a RAPID change to the subscribers.</summary>
+        public void NotifyChange()
+        {
+            foreach (var callback in subscribers.ToArray())
+                callback(connection, new RobRapidChangeData());
+        }
+    }
+
+    /// <summary>RAPID data values keyed by Url (e.g. "/RAPID/T_ROB1/Module1/tool1") or other RobData Url.</summary>
+    public class RobDataDomain
+    {
+        public Dictionary<string, string> Values { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public Task<string> GetValue(string url)
+        {
+            if (!Values.TryGetValue(url, out string value))
+                throw new RobApiException($"Data '{url}' not found.");
+            return Task.FromResult(value);
+        }
+
+        public Task<string> TryGetValue(string url) => Task.FromResult(Values.TryGetValue(url, out string value) ? value : null);
+    }
+}

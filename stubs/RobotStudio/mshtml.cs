@@ -1,0 +1,11 @@
+// Stand-in for RobotStudio's SDK: the MSHTML interop base interface IHTMLDocument.
+using System.Runtime.InteropServices;
+
+namespace mshtml
+{
+    [ComImport]
+    [Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    public interface IHTMLDocument
+    {
+    }
+}

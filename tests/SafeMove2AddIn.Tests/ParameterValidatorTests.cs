@@ -1,0 +1,36 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ABB.Robotics.Math;
+using RobotStudio.Services.RobApi;
+using SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities;
+using Xunit;
+
+namespace SafeMove2AddIn.Tests
+{
+    public class ParameterValidatorTests
+    {
+        [Fact]
+        public async Task UnreadableAndDifferingCfgParametersAreFlagged()
+        {
+            var connection = new RobControllerConnection(Path.GetTempPath());
+            connection.Configuration.Values["MOC/ROBOT/ROB_1/use_joint_2"] = "rob1_3";
+            var errors = new ParameterValidator();
+
+            Assert.Equal("rob1_3", await errors.TryGetAttributeValueWithErrorHandling(connection, "MOC", "ROBOT", "ROB_1", "use_joint_2", (string)null, "Elbow joint"));
+            Assert.Equal(new Vector3(1, 2, 3), await errors.ReadCFGWithErrorHandling(
+                () => connection.Configuration.GetVector3("ARM_CHECK_POINT", "rob1_3", "position_"), new Vector3(1, 2, 3), "Elbow offset"));
+            errors.ValidateParamter("Serial number", "Ab-12", "aB-12");
+            errors.ValidateParamter("Lower bound", -180.0, -180.0000001);
+            errors.ValidateParamter("Upper bound", 180.0, 170.0);
+            errors.ValidateParamter("Base frame", Matrix4.Identity, new Matrix4(new Vector3(0, 0, 0.001), new Quaternion(1, 0, 0, 0)));
+
+            Assert.Equal(new[] { false, true, false, false, true, true },
+                new[] { "Elbow joint", "Elbow offset", "Serial number", "Lower bound", "Upper bound", "Base frame" }.Select(errors.HasParamterMessage));
+            Assert.Equal("Unable to read the configuration parameter Elbow offset.", errors["Elbow offset"]);
+            Assert.Equal("Upper bound: the SafeMove value 180 differs from the controller configuration value 170.", errors["Upper bound"]);
+            errors.ClearMessages();
+            Assert.False(errors.Any);
+        }
+    }
+}
