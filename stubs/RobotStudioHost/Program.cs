@@ -125,12 +125,12 @@ namespace RobotStudioHost
             public override void Send(SendOrPostCallback d, object state) => ui.Send(d, state);
         }
 
-        /// <summary>Prints an exception that escaped the add-in.</summary>
+        /// <summary>Writes an exception that escaped the add-in to the Output window, as RobotStudio does.</summary>
         private static void Print(Exception ex)
         {
             if (ex is TargetInvocationException && ex.InnerException != null)
                 ex = ex.InnerException;
-            Console.WriteLine($"{ex.GetType().FullName}: {ex.Message}");
+            Logger.AddMessage(new LogMessage($"{ex.GetType().FullName}: {ex.Message}", "SafeMove2AddIn", LogMessageSeverity.Error));
         }
     }
 }

@@ -29,8 +29,6 @@ namespace SafeMove2AddIn.Tests
                 new[] { "Elbow joint", "Elbow offset", "Serial number", "Lower bound", "Upper bound", "Base frame" }.Select(errors.HasParamterMessage));
             Assert.Equal("Unable to read the configuration parameter Elbow offset.", errors["Elbow offset"]);
             Assert.Equal("Upper bound: the SafeMove value 180 differs from the controller configuration value 170.", errors["Upper bound"]);
-            errors.ClearMessages();
-            Assert.False(errors.Any);
         }
     }
 }

@@ -27,19 +27,20 @@ namespace SafeMove2AddIn.Tests
         }
 
         [Fact]
-        public void ZoneLidsAreTriangulatedIntoEarsThatCoverTheConcaveOutlineExactly()
+        public void ZoneLidsAreTriangulatedIntoEarsThatCoverTheConcaveOutlineExactlyInEitherVertexOrder()
         {
-            var polygon = new SimplePolygon2D(Star(4));
+            foreach (var polygon in new[] { new SimplePolygon2D(Star(4)), new SimplePolygon2D(Star(4).Reverse()) })
+            {
+                var face = polygon.Triangulate(0.7);
 
-            var face = polygon.Triangulate(0.7);
-
-            var triangles = face.TriangleIndices.Select((v, i) => (v, i)).GroupBy(p => p.i / 3, p => polygon.Points[p.v])
-                .Select(t => new Polygon2D(t)).ToList();
-            Assert.Equal(polygon.Points.Count - 2, triangles.Count);
-            Assert.All(triangles, t => Assert.True(t.SignedArea > 0));
-            Assert.Equal(polygon.Area, triangles.Sum(t => t.Area), 9);
-            Assert.All(face.Vertices, v => Assert.Equal(0.7, v.z));
-            Assert.Equal(face.TriangleIndices, face.WireIndices);
+                var triangles = face.TriangleIndices.Select((v, i) => (v, i)).GroupBy(p => p.i / 3, p => polygon.Points[p.v])
+                    .Select(t => new Polygon2D(t)).ToList();
+                Assert.Equal(polygon.Points.Count - 2, triangles.Count);
+                Assert.All(triangles, t => Assert.True(t.SignedArea > 0));
+                Assert.Equal(polygon.Area, triangles.Sum(t => t.Area), 9);
+                Assert.All(face.Vertices, v => Assert.Equal(0.7, v.z));
+                Assert.Equal(face.TriangleIndices, face.WireIndices);
+            }
         }
     }
 }

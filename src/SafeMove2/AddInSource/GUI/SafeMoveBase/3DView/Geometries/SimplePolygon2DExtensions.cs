@@ -16,6 +16,10 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             meshFace.Normals.AddRange(polygon.Points.Select(p => new ABB.Robotics.Math.Vector3(0, 0, 1)));
 
             var indices = Enumerable.Range(0, polygon.Points.Count).ToList();
+            if (polygon.SignedArea < 0)
+            {
+                indices.Reverse();
+            }
             while (indices.Count > 0)
             {
                 var triIndices = ClipTriangleEar(polygon, indices);
