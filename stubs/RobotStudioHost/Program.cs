@@ -5,10 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Controllers;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
+using ABB.Robotics.RobotStudio.Stations.Forms;
+using ValleTia.OnlineMonitor;
 using RobotStudio.Services.RobApi;
 
 namespace RobotStudioHost
@@ -29,15 +32,29 @@ namespace RobotStudioHost
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.ThreadException += (sender, e) => Print(e.Exception);
 
-            // 1. The station and its virtual SafeMove controller.
+            // 1. The station, its 3D view and its virtual SafeMove controller with the robot ROB_1 in task T_ROB1.
             var connection = CreateController(Path.Combine(baseDirectory, "Controller"));
+            var controller = new RsIrc5Controller(connection.ControllerInfo.SystemId);
+            controller.Started += (o, e) => connection.Restart();
+            var robot = CreateRobot();
+            controller.AddMechanicalUnit("ROB_1", robot);
             var station = new Station();
-            station.Irc5Controllers.Add(new RsIrc5Controller(connection.ControllerInfo.SystemId));
+            station.AddGraphicComponent(robot);
+            station.Irc5Controllers.Add(controller);
+            station.ActiveTask = controller.AddTask(robot);
             Station.ActiveStation = station;
+            GraphicControl.ActiveGraphicControl = new GraphicControl();
 
-            // 2. The host's own commands and windows.
+            // 2. The host's own commands and windows; the Online Monitor shows the controller's robot.
             foreach (string id in HostCommands)
                 new CommandBarButton(id, id);
+            CommandBarButton.FromID("OnlineMonitor").ExecuteCommand += (o, e) =>
+            {
+                var onlineMonitor = new OnlineMonitorCtrl(Guid.Parse(connection.ControllerInfo.SystemId), new GraphicControl(),
+                    new System.Collections.Generic.Dictionary<string, Mechanism> { { "ROB_1", robot } });
+                UIEnvironment.Windows.Add(new ToolWindow("OnlineMonitor") { Caption = "Online Monitor", Control = onlineMonitor });
+                onlineMonitor.CreateControl();
+            };
             UIEnvironment.Windows.Add(new ToolWindow("Output") { Caption = "Output" });
             UIEnvironment.RibbonTabs.Add(new RibbonTab("Controller", "Controller"));
 
@@ -91,6 +108,20 @@ namespace RobotStudioHost
                 connection.Configuration.Values[line.Substring(0, separator).Trim()] = line.Substring(separator + 1).Trim();
             }
             return connection;
+        }
+
+        /// <summary>A six-axis robot (IRB 140 sized, meters): joint origins and axes with every joint at zero, and its flange.</summary>
+        private static Mechanism CreateRobot()
+        {
+            var robot = new Mechanism("ROB_1", MechanismType.Robot);
+            robot.AddJoint(new Vector3(0, 0, 0), new Vector3(0, 0, 1), false);
+            robot.AddJoint(new Vector3(0.07, 0, 0.352), new Vector3(0, 1, 0), false);
+            robot.AddJoint(new Vector3(0.07, 0, 0.712), new Vector3(0, 1, 0), false);
+            robot.AddJoint(new Vector3(0.25, 0, 0.712), new Vector3(1, 0, 0), false);
+            robot.AddJoint(new Vector3(0.45, 0, 0.712), new Vector3(0, 1, 0), false);
+            robot.AddJoint(new Vector3(0.515, 0, 0.712), new Vector3(1, 0, 0), false);
+            robot.AddFlange(new Matrix4(new Vector3(0, 0, -1), new Vector3(0, 1, 0), new Vector3(1, 0, 0), new Vector3(0.515, 0, 0.712)));
+            return robot;
         }
 
         /// <summary>Runs a host step, then pumps messages for a second so that the add-in's async work settles.</summary>

@@ -165,7 +165,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups {
 		private void UpdateRecorder() {
 			this.ClearRecordedData();
 
-			var mechanicalUnitGroup = MechanicalUnitGroupSelectionManager<MechanicalUnitGroupViewModel>.Instance.SelectedMechanicalUnitGroup;
+			var mechanicalUnitGroup = MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.SelectedMechanicalUnitGroup;
 
 			if(mechanicalUnitGroup != null) {
 				this.recorder = new SimulationRecorder(mechanicalUnitGroup, 0);

@@ -41,7 +41,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.RibbonGroups
             createNewSafeMoveConfigurationVersion10.ExecuteCommand += (o, a) => CreateNewConfiguration(SafeMoveVersion.SafeMove10);
 
 
-            CommandBarButton createNewSafeMoveConfigurationVersion11 = new CommandBarButton("DefaultEnabled",
+            CommandBarButton createNewSafeMoveConfigurationVersion11 = new CommandBarButton("btnNewSafeMove11Configuration",
                 string.Format(SafeMove2AddIn.GUI.Translation.TranslatableStrings.Instance.CAPTION_Ribbon_Version_Format, "1.1"))
             {
                 DefaultEnabled = true,
