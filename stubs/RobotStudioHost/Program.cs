@@ -19,7 +19,7 @@ namespace RobotStudioHost
     internal static class Program
     {
         /// <summary>Host commands the add-in looks up with CommandBarButton.FromID.</summary>
-        private static readonly string[] HostCommands = { "VisualSafeMove", "OnlineMonitor" };
+        private static readonly string[] HostCommands = { "VisualSafeMove", "OnlineMonitor", "EditCut", "EditCopy", "EditPaste", "EditDelete" };
 
         [STAThread]
         private static int Main(string[] args)

@@ -10,6 +10,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 {
     internal class JointViewModel : SafeMoveBase.ViewModels.JointViewModel
     {
+        [RobotStudio.API.Core.Undoable]
         double standstillTolerance;
         public double StandstillTolerance
         {

@@ -35,9 +35,13 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
     internal class SynchronizationViewModel : SafeMoveBase.ViewModels.SynchronizationViewModel
     {
+        [RobotStudio.API.Core.Undoable]
         double cycle;
+        [RobotStudio.API.Core.Undoable]
         protected bool dualChannel;
+        [RobotStudio.API.Core.Undoable]
         double maxTimeLimit;
+        [RobotStudio.API.Core.Undoable]
         double prewarningTime;
         protected NotificationList<SynchronizationMethodItem> synchronizationMethods;
 

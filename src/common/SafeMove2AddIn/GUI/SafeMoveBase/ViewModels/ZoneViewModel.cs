@@ -465,7 +465,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
         private void DeleteVertex(ZoneVertex v)
         {
-            SafeMoveCommon.UndoRedo.UndoRedoHelper.PerformActionWithUndo(TranslatableStrings.Instance.UNDO_InsertVertex, () =>
+            SafeMoveCommon.UndoRedo.UndoRedoHelper.PerformActionWithUndo(TranslatableStrings.Instance.UNDO_DeleteZoneVertex, () =>
             {
                 Vertices.Remove(v);
             });

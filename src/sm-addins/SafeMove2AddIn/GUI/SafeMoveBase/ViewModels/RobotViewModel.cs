@@ -32,6 +32,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
 		public string MovedBy { get; private set; }
 
+		[RobotStudio.API.Core.Undoable]
 		private double startSpeedOffset;
 		public double StartSpeedOffset
 		{

@@ -34,7 +34,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
             System.Drawing.Color.White, 
             JointAttachmentInfo.None,
             new Vector3(1,0,0),
-            TranslatableStrings.Instance.UNDO_Rotate)
+            TranslatableStrings.Instance.UNDO_ZoneExpandContract)
         {
         }
 

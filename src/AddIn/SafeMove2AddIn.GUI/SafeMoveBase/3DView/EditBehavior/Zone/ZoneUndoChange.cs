@@ -54,8 +54,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
             using (new SuspendUndoRedoGuard(zone))
             {
                 var newZoneBackup = new ZoneBackup(zone);
-                zone.Top = zoneBackup.Top;
-                zone.Bottom = zoneBackup.Bottom;
+                zone.TopBottomVector = new Vector2D(zoneBackup.Top, zoneBackup.Bottom);
                 zone.SetVertices(zoneBackup.Points, string.Empty);
                 zoneBackup = newZoneBackup;
             }

@@ -32,7 +32,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
     {
         private readonly int jointId;
 
+        [RobotStudio.API.Core.Undoable]
         private double servoLag;
+        [RobotStudio.API.Core.Undoable]
         private double servoDelay;
         protected double commOffset;
 
