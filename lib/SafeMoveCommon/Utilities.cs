@@ -14,23 +14,4 @@ namespace SafeMoveCommon
             return value;
         }
     }
-
-    /// <summary>SafeMove unit conventions: the configuration holds mm and mm/s, the GUI m and m/s.</summary>
-    public static class UnitConversionExtensions
-    {
-        public static double ConvertMilliMeterToMeter(this double mm)
-        {
-            return mm / 1000.0;
-        }
-
-        public static double ConvertMeterToMilliMeter(this double m)
-        {
-            return m * 1000.0;
-        }
-
-        public static double ConvertSafeMoveSpeedToSI(this double mmPerSecond)
-        {
-            return mmPerSecond / 1000.0;
-        }
-    }
 }

@@ -35,7 +35,7 @@ namespace SafeMove2AddIn
         /// </summary>
         /// <param name="mm">The mm.</param>
         /// <returns>The meter value.</returns>
-        public static double ConvertMilliMeterToMeter(double mm)
+        public static double ConvertMilliMeterToMeter(this double mm)
         {
             return mm / 1000;
         }
@@ -45,7 +45,7 @@ namespace SafeMove2AddIn
         /// </summary>
         /// <param name="m">The m.</param>
         /// <returns>The millimeter value.</returns>
-        public static double ConvertMeterToMilliMeter(double m)
+        public static double ConvertMeterToMilliMeter(this double m)
         {
             return m * 1000;
         }

@@ -38,7 +38,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return speed * 1000.0;
         }
 
-        internal static double ConvertSafeMoveSpeedToSI(double speed)
+        internal static double ConvertSafeMoveSpeedToSI(this double speed)
         {
             return speed / 1000.0;
         }
