@@ -12,3 +12,6 @@ namespace RobotStudio.API.Undo { internal static class NamespacePlaceholder { } 
 namespace RobotStudio.API.Compatibility.Colors { internal static class NamespacePlaceholder { } }
 namespace RobotStudio.UI.Controls.Operations { internal static class NamespacePlaceholder { } }
 namespace RobotStudio.UI.Controls.GraphicsViewport.Events { internal static class NamespacePlaceholder { } }
+namespace RobotStudio.Services.RobApi.VirtualController { internal static class NamespacePlaceholder { } }
+namespace RobotStudio.Services.RobApi.Desktop { internal static class NamespacePlaceholder { } }
+namespace RobotStudio.Services.RobApi.Rapid { internal static class NamespacePlaceholder { } }

@@ -112,18 +112,3 @@ namespace ABB.Robotics.Controllers.RapidDomain
         }
     }
 }
-
-namespace ABB.Robotics.Controllers.MotionDomain
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace ABB.Robotics.Controllers.ConfigurationDomain
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace ABB.Robotics.Controllers.ResourcesDomain
-{
-    internal static class NamespaceMarker { }
-}

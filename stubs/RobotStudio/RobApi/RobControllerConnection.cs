@@ -104,18 +104,3 @@ namespace RobotStudio.Services.RobApi
         }
     }
 }
-
-namespace RobotStudio.Services.RobApi.VirtualController
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace RobotStudio.Services.RobApi.Desktop
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace RobotStudio.Services.RobApi.Rapid
-{
-    internal static class NamespaceMarker { }
-}
