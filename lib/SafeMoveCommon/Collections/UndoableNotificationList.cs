@@ -59,7 +59,7 @@ namespace SafeMoveCommon.Collections
 
         private void RecordChange(int index, T[] items, bool added)
         {
-            if (isRecordingSuspended || UndoRedoHelper.IsUndoSuspended || (undoRedoParent != null && undoRedoParent.IsUndoRedoSuspended))
+            if (isRecordingSuspended || UndoRedoHelper.IsRecordingSuspended(undoRedoParent))
                 return;
             UndoManager.AddChange(new ListChange(this, index, items, added));
         }

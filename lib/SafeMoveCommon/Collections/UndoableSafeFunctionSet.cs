@@ -32,7 +32,7 @@ namespace SafeMoveCommon.Collections
                 if (item is IUndoableCollectionItem collectionItem)
                     collectionItem.ContainingCollection = this;
             }
-            if (!isRecordingSuspended && !UndoRedoHelper.IsUndoSuspended && (undoRedoParent == null || !undoRedoParent.IsUndoRedoSuspended))
+            if (!isRecordingSuspended && !UndoRedoHelper.IsRecordingSuspended(undoRedoParent))
                 UndoManager.AddChange(new SetChange(this, removed, added));
             base.OnChanged(removed, added);
         }

@@ -8,6 +8,12 @@ namespace SafeMoveCommon.UndoRedo
         /// <summary>Global switch: while true nothing is recorded (set during 3D freehand dragging, which is recorded afterwards as one change).</summary>
         public static bool IsUndoSuspended { get; set; }
 
+        /// <summary>True while nothing may be recorded for <paramref name="obj"/>: undo is suspended globally or for it.</summary>
+        internal static bool IsRecordingSuspended(IUndoableObject obj)
+        {
+            return IsUndoSuspended || (obj != null && obj.IsUndoRedoSuspended);
+        }
+
         /// <summary>Performs <paramref name="action"/> so that everything it changes forms one undo step named <paramref name="undoStepName"/>.</summary>
         /// <param name="catchExceptions">When true an exception of the action is swallowed after the step was rolled back; otherwise it is rethrown.</param>
         public static void PerformActionWithUndo(string undoStepName, Action action, bool catchExceptions = false)

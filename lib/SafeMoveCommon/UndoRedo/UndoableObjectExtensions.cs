@@ -19,7 +19,7 @@ namespace SafeMoveCommon.UndoRedo
         /// </summary>
         public static void Backup(this IUndoableObject obj, ref int curUndoDeltaState, string undoStepName)
         {
-            if (obj.IsUndoRedoSuspended || UndoRedoHelper.IsUndoSuspended)
+            if (UndoRedoHelper.IsRecordingSuspended(obj))
                 return;
 
             UndoContext context = Project.UndoContext;
