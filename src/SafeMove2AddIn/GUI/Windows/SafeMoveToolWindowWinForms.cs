@@ -52,8 +52,7 @@ namespace SafeMove2AddIn.GUI.Windows
                     : e.KeyCode == Keys.C ? dataContext.CopySelectedObjectCommand
                     : e.KeyCode == Keys.X ? dataContext.CutSelectedObjectCommand
                     : e.KeyCode == Keys.V ? dataContext.PasteObjectCommand : null;
-                if (command != null && command.CanExecute(null))
-                    command.Execute(null);
+                Execute(command);
             };
             model.NodePropertyChanged += (o, e) => Fill();
             Fill();
@@ -62,12 +61,14 @@ namespace SafeMove2AddIn.GUI.Windows
         private static void AddButton(ToolStrip toolStrip, string text, ICommand command)
         {
             var button = new ToolStripButton(text);
-            button.Click += (o, e) =>
-            {
-                if (command.CanExecute(null))
-                    command.Execute(null);
-            };
+            button.Click += (o, e) => Execute(command);
             toolStrip.Items.Add(button);
+        }
+
+        private static void Execute(ICommand command)
+        {
+            if (command != null && command.CanExecute(null))
+                command.Execute(null);
         }
 
         /// <summary>Brings the TreeNodes in line with the model's nodes and selection.</summary>
