@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 namespace ValleTia.GUISupport
 {
-    /// <summary>Product feature levels (several spellings from different SDK versions); Premium is the full product.</summary>
+    /// <summary>Product feature levels (several spellings from different SDK versions); Basic is RobotStudio without a licence.</summary>
     public enum FeatureLevel
     {
         NONE,
@@ -20,8 +20,8 @@ namespace ValleTia.GUISupport
 
     public static class AppConfiguration
     {
-        /// <summary>The licensed feature level; set by the host. Default Premium: no feature is switched off.</summary>
-        public static FeatureLevel FeatureLevel { get; set; } = FeatureLevel.Premium;
+        /// <summary>The licensed feature level. Default Basic: no licence, so what is gated behind a licensed level stays off.</summary>
+        public static FeatureLevel FeatureLevel { get; set; } = FeatureLevel.Basic;
     }
 
     public enum TreeImageOverlay
