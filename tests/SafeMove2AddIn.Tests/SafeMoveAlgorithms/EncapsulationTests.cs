@@ -1,7 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ABB.Robotics.Math;
+using SafeMove2AddIn.GUI.SafeMove_1;
 using SafeMoveAlgorithms;
 using SafeMoveCommon;
 using SafeMoveCommon.Geometries;
@@ -12,20 +12,6 @@ namespace SafeMove2AddIn.Tests
 {
     public class EncapsulationTests
     {
-        /// <summary>Accepts simple polygons with at most 8 vertices, like the SafeMove 1 zone validator.</summary>
-        private class EightVertexValidator : IZoneValidator
-        {
-            public ValidationStatus Validate(Polygon2D polygon, out string errorMessage) => Validate(polygon.Points, out errorMessage);
-
-            public ValidationStatus Validate(IEnumerable<Vector2D> points, out string errorMessage)
-            {
-                errorMessage = null;
-                if (!SimplePolygon2D.IsSimplePolygon(points))
-                    return ValidationStatus.InvalidVertex;
-                return points.Count() > 8 ? ValidationStatus.TooManyVertices : ValidationStatus.Ok;
-            }
-        }
-
         private static Matrix4 Pose(double x, double y, double z, double angle)
         {
             var m = new Matrix4(new Vector3(0, 0, 1), angle);
@@ -45,7 +31,7 @@ namespace SafeMove2AddIn.Tests
             var tool = new IGeometry[] { new PointGeometry(new Vector3(0.1, 0, 0)), new PointGeometry(new Vector3(0, 0.2, 0.1)) };
             var groups = new[] { new GeometryPathGroup(PointsConvexHullRenderer.Instance, new[] { new GeometryPath(arc, tool), new GeometryPath(line, tool.Take(1)) }) };
 
-            var polygon = PathPolygonEncapsulator.EncapsulatePathWithPolygon(groups, 0, 6, new EightVertexValidator());
+            var polygon = PathPolygonEncapsulator.EncapsulatePathWithPolygon(groups, 0, 6, ZoneValidator.Instance);
             var box = ImageWorldTransform.CalculateBoundingBox(groups);
 
             var swept = groups[0].Paths.SelectMany(p => p.Path.SelectMany(m => p.Geometries.SelectMany(g => g.Points).Select(pt => m.MultiplyPoint(pt)))).ToList();
@@ -64,7 +50,7 @@ namespace SafeMove2AddIn.Tests
 
             foreach (var polygon in new Polygon2D[] { star, circle })
             {
-                Assert.True(polygon.TryReduceVertexCount_MinimalAreaIncrease(8, out var reduced, new EightVertexValidator()));
+                Assert.True(polygon.TryReduceVertexCount_MinimalAreaIncrease(8, out var reduced, ZoneValidator.Instance));
                 Assert.InRange(reduced.Points.Count, 3, 8);
                 Assert.True(SimplePolygon2D.IsSimplePolygon(reduced.Points));
                 Assert.All(polygon.Points, p => Assert.True(reduced.IsInside(p)));
@@ -78,10 +64,10 @@ namespace SafeMove2AddIn.Tests
             var twoPoses = new[] { Pose(0, 0, 0, 0), Pose(1, 0, 0, 0), Pose(0, 0, 0, 0) };
             var groups = new[] { new GeometryPathGroup(PointsConvexHullRenderer.Instance, new[] { new GeometryPath(twoPoses, new[] { new PointGeometry(new Vector3()) }) }) };
 
-            Assert.Throws<AlgorithmException>(() => PathPolygonEncapsulator.EncapsulatePathWithPolygon(groups, 0, 8, new EightVertexValidator()));
+            Assert.Throws<AlgorithmException>(() => PathPolygonEncapsulator.EncapsulatePathWithPolygon(groups, 0, 8, ZoneValidator.Instance));
             var hull = new[] { new Vector2D(0, 0), new Vector2D(1, 1), new Vector2D(2, 2), new Vector2D(1, 1) }.CalculateConvexHull2D();
             Assert.Equal(2, hull.Points.Count);
-            Assert.False(hull.TryReduceVertexCount_MinimalAreaIncrease(8, out _, new EightVertexValidator()));
+            Assert.False(hull.TryReduceVertexCount_MinimalAreaIncrease(8, out _, ZoneValidator.Instance));
         }
     }
 }

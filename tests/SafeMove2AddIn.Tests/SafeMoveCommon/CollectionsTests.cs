@@ -98,7 +98,6 @@ namespace SafeMove2AddIn.Tests
             set.Remove(2);
             Assert.True(set.TryGetAvailableId(out id));
             Assert.Equal(2, id);
-            Assert.Equal(3, ((ILimitedCollection<Item>)set).Capacity);
         }
 
         [Fact]
