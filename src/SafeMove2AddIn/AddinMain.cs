@@ -98,6 +98,9 @@ namespace SafeMove2AddIn
                 var ribbonGroupTools = new RibbonGroupTools(SafeMoveRibbonTab);
 
                 var ribbonGroupOptions = new GUI.SafeMoveBase.RibbonGroups.RibbonGroupOptions(SafeMoveRibbonTab);
+#if DEBUG
+                var ribbonGroupDebug = new RibbonGroupDebug(SafeMoveRibbonTab);
+#endif
 
                 var ribbonGroupClose = new GUI.SafeMoveBase.RibbonGroups.RibbonGroupClose<SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels.MechanicalUnitGroupViewModel>(SafeMoveRibbonTab, typeof(SafeMove2AddIn.GUI.SafeMove_1.SafetyControllerConfigurationViewModel));
                 ribbonGroupClose.CloseClicked += new EventHandler(async (o, a) =>

@@ -30,5 +30,15 @@ namespace SafeMove2AddIn.Tests
             Assert.Equal("Unable to read the configuration parameter Elbow offset.", errors["Elbow offset"]);
             Assert.Equal("Upper bound: the SafeMove value 180 differs from the controller configuration value 170.", errors["Upper bound"]);
         }
+
+        [Fact]
+        public void LaterMessageForTheSameParameterReplacesTheEarlierOne()
+        {
+            var errors = new ParameterValidator();
+            errors.AddMessage("Elbow offset", "Unable to read the configuration parameter Elbow offset.");
+            errors.ValidateParamter("Elbow offset", 0.5, 0.25);
+
+            Assert.Equal("Elbow offset: the SafeMove value 0.5 differs from the controller configuration value 0.25.", errors["Elbow offset"]);
+        }
     }
 }

@@ -157,7 +157,7 @@ namespace SafeMoveCommon.Math
         }
 
         /// <summary>Moves every edge outwards by <paramref name="amount"/> (inwards when negative).</summary>
-        /// <exception cref="ArgumentException">An edge folds back so that no offset vertex exists.</exception>
+        /// <exception cref="ArgumentException">An edge folds back so that no offset vertex exists, or an offset edge points against its original edge.</exception>
         public Polygon2D Expand(double amount)
         {
             int n = Points.Count;
@@ -172,6 +172,11 @@ namespace SafeMoveCommon.Math
                 if (denominator <= Constants.EPS)
                     throw new ArgumentException("The polygon cannot be expanded at vertex " + i);
                 result[i] = v + (n1 + n2) * (amount / denominator);
+            }
+            for (int i = 0; i < n; i++)
+            {
+                if ((result[(i + 1) % n] - result[i]).Dot(Points[(i + 1) % n] - Points[i]) < 0)
+                    throw new ArgumentException("The polygon cannot be expanded or contracted that far at edge " + i);
             }
             return new Polygon2D(result);
         }

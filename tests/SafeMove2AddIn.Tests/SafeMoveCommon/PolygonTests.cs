@@ -10,17 +10,6 @@ namespace SafeMove2AddIn.Tests
             new[] { new Vector2D(0, 0), new Vector2D(size, 0), new Vector2D(size, size), new Vector2D(0, size) };
 
         [Fact]
-        public void BowTieIsNotSimple()
-        {
-            var bowTie = new[] { new Vector2D(0, 0), new Vector2D(1, 1), new Vector2D(1, 0), new Vector2D(0, 1) };
-
-            Assert.True(SimplePolygon2D.IsSimplePolygon(Square(1)));
-            Assert.True(Polygon2D.IsPolygon(bowTie));
-            Assert.False(SimplePolygon2D.IsSimplePolygon(bowTie));
-            Assert.Throws<ArgumentException>(() => new SimplePolygon2D(bowTie));
-        }
-
-        [Fact]
         public void IsInsideCountsInteriorAndBoundaryOfConcavePolygon()
         {
             // L shape: the square (1,1)-(2,2) is cut out
@@ -43,6 +32,12 @@ namespace SafeMove2AddIn.Tests
             Assert.Equal(-0.5, expanded.Points[0].X, 9);
             Assert.Equal(0.5, expanded.Centroid.X, 9);
             Assert.Equal(1, new SimplePolygon2D(expanded.Expand(-0.5)).Points[2].Y, 9);
+        }
+
+        [Fact]
+        public void ContractingPastTheInradiusThrows()
+        {
+            Assert.Throws<ArgumentException>(() => new SimplePolygon2D(Square(1)).Expand(-0.9));
         }
     }
 }

@@ -145,6 +145,20 @@ namespace SafeMove2AddIn.Tests
         }
 
         [Fact]
+        public void ReportPinIsReadBackAndWrittenOnlyWhenSet()
+        {
+            Seal seal = CreateConfiguration();
+            seal.SafetyControllerUserData.PIN = 4711;
+            Assert.Equal(4711u, WriteAndRead(seal).SafetyControllerUserData.PIN);
+
+            using (var stream = new MemoryStream())
+            {
+                CreateConfiguration().Serialize(stream);
+                Assert.DoesNotContain("PIN", Encoding.UTF8.GetString(stream.ToArray()));
+            }
+        }
+
+        [Fact]
         public void MalformedFileIsRefusedWithIOException()
         {
             foreach (string text in new[] { "<Seal><SafetyControllerUserData>", "<Motor/>", "", "<Seal/>" })

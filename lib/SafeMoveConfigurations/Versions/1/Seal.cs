@@ -90,6 +90,10 @@ namespace SafeMoveConfigurations.Versions._1
         public OSR_Definition OSR_Definition { get; set; }
         public SyncCheck SyncCheck { get; set; }
         public BrakeCheck BrakeCheck { get; set; }
+        public uint PIN { get; set; }
+
+        /// <summary>The report PIN is written only when there is one.</summary>
+        public bool ShouldSerializePIN() => PIN > 0;
     }
 
     /// <summary>

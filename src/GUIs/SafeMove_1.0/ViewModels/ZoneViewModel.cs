@@ -84,8 +84,17 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         //Update undo stack.
         SafeMoveCommon.UndoRedo.UndoRedoHelper.PerformActionWithUndo(TranslatableStrings.Instance.UNDO_ImportZonePoints, () =>
         {
-          Top = UnitConverter.ConvertMilliMeterToMeter(top);
-          Bottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
+          // Moving up sets the top first, moving down the bottom first, as Translate does.
+          if (UnitConverter.ConvertMilliMeterToMeter(bottom) > Bottom)
+          {
+            Top = UnitConverter.ConvertMilliMeterToMeter(top);
+            Bottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
+          }
+          else
+          {
+            Bottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
+            Top = UnitConverter.ConvertMilliMeterToMeter(top);
+          }
           SetVertices(points, TranslatableStrings.Instance.UNDO_ImportZonePoints);
         }, false);
       }

@@ -110,7 +110,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
 
         public void AddMessage(string parameterName, string msg)
         {
-            messages.Add(parameterName, msg);
+            messages[parameterName] = msg;
 
             UpdateInfoMessages();
         }

@@ -115,6 +115,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                 return;
             }
 
+            ReportPin = data.PIN;
+
             if (data.Robot != null)
             {
                 ((RobotViewModel)Robot).LoadConfig(data.Robot);
@@ -166,7 +168,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                     Lowspeed_Monitor = MonitoredStandstills.GetDataModel(),
                     OSR_Definition = operationalSafetyRange.GetDataModel(),
                     SyncCheck = ((SynchronizationViewModel)Synchronization).GetDataModel(),
-                    BrakeCheck = cyclicBrakeCheck.GetDataModel()
+                    BrakeCheck = cyclicBrakeCheck.GetDataModel(),
+                    PIN = pin
                 }
             };
 

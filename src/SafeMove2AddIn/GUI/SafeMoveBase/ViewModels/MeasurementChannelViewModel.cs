@@ -13,8 +13,11 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
     {
         MechanismViewModel mechanism;
         int jointId;
+        [RobotStudio.API.Core.Undoable]
         int node;
+        [RobotStudio.API.Core.Undoable]
         int link;
+        [RobotStudio.API.Core.Undoable]
         int boardPosition;
 
         ParameterValidator errors;

@@ -428,7 +428,10 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
             foreach (ExternalAxisViewModel axis in externalAxes)
             {
-                axis.PostReadCFGValues();
+                using (new SafeMoveCommon.UndoRedo.SuspendUndoRedoGuard(axis))
+                {
+                    axis.PostReadCFGValues();
+                }
             }
 
             await connection.Rapid.SubscribeOnChange((con, data) => RapidChanged(con, data));

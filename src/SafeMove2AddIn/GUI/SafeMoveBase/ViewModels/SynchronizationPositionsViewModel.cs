@@ -19,6 +19,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
     class SynchronizationJointPositionViewModel : UndoableViewModelBase, ISafeFunctionSetItem, IJointInfo
     {
         readonly int jointId;
+        [RobotStudio.API.Core.Undoable]
         double jointPosition;
         
         double lowerJointLimit;

@@ -13,11 +13,17 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 {
     class TransmissionViewModel : UndoableViewModelBase
     {
+        [RobotStudio.API.Core.Undoable]
         double transm_Joint;
+        [RobotStudio.API.Core.Undoable]
         bool rotatingMove;
+        [RobotStudio.API.Core.Undoable]
         double delay;
+        [RobotStudio.API.Core.Undoable]
         double decelerationRate;
+        [RobotStudio.API.Core.Undoable]
         bool sbrDeactivate;
+        [RobotStudio.API.Core.Undoable]
         double startSpeedOffset;
 
         ParameterValidator errors;

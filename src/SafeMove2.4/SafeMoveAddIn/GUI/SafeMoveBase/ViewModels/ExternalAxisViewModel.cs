@@ -327,7 +327,14 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
             try
             {
-                await this.ReadCFGValues(connection, this.JointLimits.Min((j) => j.JointId));
+                if (await this.ReadCFGValues(connection, this.JointLimits.Min((j) => j.JointId)))
+                {
+                    // As after the first read: the rebuilt joints get their CFG values in SI units, not as a user change.
+                    using (new SafeMoveCommon.UndoRedo.SuspendUndoRedoGuard(this))
+                    {
+                        this.PostReadCFGValues();
+                    }
+                }
             }
             catch (Exception ex)
             {
