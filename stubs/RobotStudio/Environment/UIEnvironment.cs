@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace ABB.Robotics.RobotStudio.Environment
 {
@@ -30,9 +32,28 @@ namespace ABB.Robotics.RobotStudio.Environment
             }
         }
 
-        /// <summary>Shows the context menus registered for the items at the screen point; nothing is drawn here.</summary>
+        /// <summary>Shows the buttons of the context menus registered for the items at the screen point; the chosen one runs.</summary>
         public static void ShowContextMenu(object[] items, int x, int y)
         {
+            var strip = new ContextMenuStrip();
+            foreach (object item in items)
+            {
+                CommandBarContextPopup menu;
+                lock (contextMenus)
+                    if (!contextMenus.TryGetValue(item.ToString(), out menu))
+                        continue;
+                foreach (var button in menu.Controls.OfType<CommandBarButton>())
+                    strip.Items.Add(new ToolStripMenuItem(button.Caption, null, (o, e) => button.Execute()) { Enabled = button.Enabled });
+            }
+            strip.Show(x, y);
+        }
+
+        /// <summary>Host side: raises Exiting as RobotStudio does when it closes; false if a handler cancelled.</summary>
+        public static bool Exit()
+        {
+            var e = new CancelEventArgs();
+            Exiting?.Invoke(null, e);
+            return !e.Cancel;
         }
     }
 

@@ -63,9 +63,5 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         public static event GraphicPickEventHandler GraphicPick;
 
         public bool EnableSelection { get; set; } = true;
-
-        /// <summary>A click on the graphic (null: on nothing); a graphic that is not Pickable is not hit.</summary>
-        public void Pick(TemporaryGraphic graphic) =>
-            GraphicPick?.Invoke(this, new GraphicPickEventArgs(graphic != null && graphic.Pickable ? graphic : null));
     }
 }

@@ -52,7 +52,7 @@ namespace RobotStudio.Services.RobApi
             EventLog = new RobEventLogDomain();
             FileTransfer = new RobFileTransfer(rootDirectory);
             Motion = new RobMotionDomain();
-            Rapid = new RobRapidDomain(this);
+            Rapid = new RobRapidDomain();
             RobData = new RobDataDomain();
         }
 

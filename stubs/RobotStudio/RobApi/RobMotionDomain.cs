@@ -6,13 +6,14 @@ using ABB.Robotics.Math;
 
 namespace RobotStudio.Services.RobApi
 {
+    /// <summary>Mechanical unit types (spellings from different SDK versions); a single external axis is EAX, also spelled SINGLE.</summary>
     public enum RobMechUnitType
     {
         ROB,
         ROBOT,
         Robot,
         EAX,
-        SINGLE,
+        SINGLE = EAX,
         LOCAL,
         DevNet,
         TaskIO

@@ -41,11 +41,6 @@ namespace RobotStudio.Services.RobApi
 
     public class RobRapidDomain
     {
-        private readonly RobControllerConnection connection;
-        private readonly List<Action<RobControllerConnection, RobRapidChangeData>> subscribers = new List<Action<RobControllerConnection, RobRapidChangeData>>();
-
-        internal RobRapidDomain(RobControllerConnection connection) { this.connection = connection; }
-
         public List<RobSymbol> Symbols { get; } = new List<RobSymbol>();
 
         /// <summary>The RAPID modules (PC SDK view) of the controller's tasks.</summary>
@@ -59,18 +54,8 @@ namespace RobotStudio.Services.RobApi
                 && (props.DataType == null || string.Equals(s.DataType, props.DataType, StringComparison.OrdinalIgnoreCase))).ToArray());
         }
 
-        public Task SubscribeOnChange(Action<RobControllerConnection, RobRapidChangeData> callback)
-        {
-            subscribers.Add(callback);
-            return Task.CompletedTask;
-        }
-
-        /// <summary>Host side: reports a RAPID change to the subscribers.</summary>
-        public void NotifyChange()
-        {
-            foreach (var callback in subscribers.ToArray())
-                callback(connection, new RobRapidChangeData());
-        }
+        /// <summary>The RAPID data does not change here, so the callback is never called.</summary>
+        public Task SubscribeOnChange(Action<RobControllerConnection, RobRapidChangeData> callback) => Task.CompletedTask;
     }
 
     /// <summary>RAPID data values keyed by Url (e.g. "/RAPID/T_ROB1/Module1/tool1") or other RobData Url.</summary>

@@ -33,14 +33,6 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// <summary>The geometry's vertices in the component's coordinates.</summary>
         public List<Vector3> Vertices { get; } = new List<Vector3>();
 
-        public Frame AddFrame(FrameType frameType, Matrix4 matrix)
-        {
-            var frame = new Frame(frameType, Transform);
-            frame.Transform.Matrix = matrix;
-            frames.Add(frame);
-            return frame;
-        }
-
         /// <summary>Axis-aligned box of the geometry, in local (false) or world (true) coordinates.</summary>
         public BoundingBox GetBoundingBox(bool global)
         {

@@ -64,8 +64,6 @@ namespace ABB.Robotics.RobotStudio.Stations
 
     public class Attachment : ProjectObject
     {
-        public Attachment(IAttachableChild child) { AttachmentChild = child; }
-
         public IAttachableChild AttachmentChild { get; }
     }
 

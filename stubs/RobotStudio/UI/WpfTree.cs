@@ -22,13 +22,9 @@ namespace ABB.Robotics.RobotStudio.UI
         public WpfTreeHeader(string text, int order, object image)
         {
             Text = text;
-            Order = order;
-            Image = image;
         }
 
         public string Text { get; }
-        public int Order { get; }
-        public object Image { get; }
     }
 
     /// <summary>The children of a node; adding a node makes this node its parent.</summary>
@@ -212,10 +208,8 @@ namespace ABB.Robotics.RobotStudio.UI
                 this.selected.Remove(obj);
         }
 
-        /// <summary>Asks the view to redraw the node; there is no view here.</summary>
-        protected void InvalidateNode(object node)
-        {
-        }
+        /// <summary>Asks the view to redraw the node: raises NodePropertyChanged for it.</summary>
+        protected void InvalidateNode(object node) => NodePropertyChanged?.Invoke(node, new PropertyChangedEventArgs(string.Empty));
 
         /// <summary>Tells the view that the selection state of the node changed: the node raises PropertyChanged("IsSelected").</summary>
         protected void OnSelectionStateChanged(object node, bool ensureVisible)

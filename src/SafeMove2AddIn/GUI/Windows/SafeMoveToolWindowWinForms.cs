@@ -106,6 +106,8 @@ namespace SafeMove2AddIn.GUI.Windows
                 var text = node != null ? node.Text : ((WpfTreeHeader)key).Text;
                 if (item.Text != text)
                     item.Text = text;
+                if (node != null && IsBold(node) != (item.NodeFont != null))
+                    item.NodeFont = item.NodeFont == null ? new System.Drawing.Font(treeView.Font, System.Drawing.FontStyle.Bold) : null;
                 if (node != null)
                     Fill(item.Nodes, node.Children, node.Children, true, false);
                 else
@@ -115,6 +117,13 @@ namespace SafeMove2AddIn.GUI.Windows
             }
             while (items.Count > keys.Count)
                 items.RemoveAt(keys.Count);
+        }
+
+        /// <summary>The tree view of RobotStudio draws a node bold when the model's protected GetNodeFontWeight(node) says so.</summary>
+        private bool IsBold(WpfTreeNode node)
+        {
+            return Equals(typeof(WpfTreeModel).GetMethod("GetNodeFontWeight", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(model, new object[] { node }), System.Windows.FontWeights.Bold);
         }
 
         private static TreeNode Find(TreeNodeCollection items, WpfTreeNode node)
