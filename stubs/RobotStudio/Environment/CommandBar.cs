@@ -111,6 +111,9 @@ namespace ABB.Robotics.RobotStudio.Environment
         public Image LargeImage { get; set; }
 
         public event EventHandler UpdateContent;
+
+        /// <summary>Opens the popup as a click does: raises UpdateContent, so that the add-in fills in its buttons.</summary>
+        public void Open() => UpdateContent?.Invoke(this, EventArgs.Empty);
     }
 
     public class CommandBarContextPopup : CommandBarControl
@@ -144,6 +147,9 @@ namespace ABB.Robotics.RobotStudio.Environment
         }
 
         public object Tag => button.Tag;
+
+        /// <summary>The id of the item's button.</summary>
+        public string Id => button.Id;
     }
 
     public class CommandBarComboBoxItemCollection : Collection<CommandBarComboBoxItem>
@@ -176,5 +182,8 @@ namespace ABB.Robotics.RobotStudio.Environment
 
         public event EventHandler DropDown;
         public event EventHandler SelectionChanged;
+
+        /// <summary>Opens the list as a click does: raises DropDown, so that the add-in fills in the items.</summary>
+        public void OpenDropDown() => DropDown?.Invoke(this, EventArgs.Empty);
     }
 }
