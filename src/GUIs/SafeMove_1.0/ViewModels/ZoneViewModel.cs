@@ -85,15 +85,17 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         SafeMoveCommon.UndoRedo.UndoRedoHelper.PerformActionWithUndo(TranslatableStrings.Instance.UNDO_ImportZonePoints, () =>
         {
           // Moving up sets the top first, moving down the bottom first, as Translate does.
-          if (UnitConverter.ConvertMilliMeterToMeter(bottom) > Bottom)
+          double newTop = UnitConverter.ConvertMilliMeterToMeter(top);
+          double newBottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
+          if (newBottom > Bottom)
           {
-            Top = UnitConverter.ConvertMilliMeterToMeter(top);
-            Bottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
+            Top = newTop;
+            Bottom = newBottom;
           }
           else
           {
-            Bottom = UnitConverter.ConvertMilliMeterToMeter(bottom);
-            Top = UnitConverter.ConvertMilliMeterToMeter(top);
+            Bottom = newBottom;
+            Top = newTop;
           }
           SetVertices(points, TranslatableStrings.Instance.UNDO_ImportZonePoints);
         }, false);
