@@ -36,14 +36,20 @@ namespace RobotStudioHost
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.ThreadException += (sender, e) => Print(e.Exception);
 
-            // 1. The station, its 3D view and its virtual SafeMove controller with the robot ROB_1 in task T_ROB1.
+            // 1. The station, its 3D view and its virtual SafeMove controller with the robot ROB_1 and the positioner STN1 in task T_ROB1.
             var connection = CreateController(Path.Combine(baseDirectory, "Controller"));
             var controller = new RsIrc5Controller(connection.ControllerInfo.SystemId);
             controller.Started += (o, e) => connection.Restart();
             var robot = CreateRobot();
             controller.AddMechanicalUnit("ROB_1", robot);
+            // STN1: one rotating joint about the vertical axis, 1 m along X (its CFG base frame).
+            var positioner = new Mechanism("STN1", MechanismType.RevoluteJoint);
+            positioner.AddJoint(new Vector3(0, 0, 0), new Vector3(0, 0, 1), false);
+            positioner.Transform.Matrix = new Matrix4(new Vector3(1, 0, 0), new Quaternion(1, 0, 0, 0));
+            controller.AddMechanicalUnit("STN1", positioner);
             var station = new Station();
             station.AddGraphicComponent(robot);
+            station.AddGraphicComponent(positioner);
             station.Irc5Controllers.Add(controller);
             station.ActiveTask = controller.AddTask(robot);
             // The tool Gripper at ROB_1's flange; its tooldata tGripper (TCP 150 mm along the flange Z) is the active tool.
@@ -53,13 +59,13 @@ namespace RobotStudioHost
             Station.ActiveStation = station;
             GraphicControl.ActiveGraphicControl = new GraphicControl();
 
-            // 2. The host's own commands and windows; the Online Monitor shows the controller's robot.
+            // 2. The host's own commands and windows; the Online Monitor shows the controller's robot and positioner.
             foreach (string id in HostCommands)
                 new CommandBarButton(id, id) { DefaultEnabled = true };
             CommandBarButton.FromID("OnlineMonitor").ExecuteCommand += (o, e) =>
             {
                 var onlineMonitor = new OnlineMonitorCtrl(Guid.Parse(connection.ControllerInfo.SystemId), new GraphicControl(),
-                    new System.Collections.Generic.Dictionary<string, Mechanism> { { "ROB_1", robot } });
+                    new System.Collections.Generic.Dictionary<string, Mechanism> { { "ROB_1", robot }, { "STN1", positioner } });
                 UIEnvironment.Windows.Add(new ToolWindow("OnlineMonitor") { Caption = "Online Monitor", Control = onlineMonitor });
                 onlineMonitor.CreateControl();
             };
@@ -131,8 +137,9 @@ namespace RobotStudioHost
             connection.ControllerInfo.RobotWareVersion = new Version(6, 8);
             connection.ControllerInfo.Type = RobCtrlType.Virtual;
             connection.Options.AddRange(new[] { "PSC", "SafeMoveSupervise100" });
-            // ROB_1 on drive module 1 (the add-in adds 1 to RobApi's 0-based driveModule).
+            // ROB_1 and STN1 on drive module 1 (the add-in adds 1 to RobApi's 0-based driveModule).
             connection.Motion.MechanicalUnits.Add(new RobMechUnitData { name = "ROB_1", driveModule = 0, type = RobMechUnitType.ROB, task = "T_ROB1", tool = "tGripper" });
+            connection.Motion.MechanicalUnits.Add(new RobMechUnitData { name = "STN1", driveModule = 0, type = RobMechUnitType.EAX, task = "T_ROB1" });
             foreach (var value in ReadValues(Path.Combine(folder, "cfg.txt")))
                 connection.Configuration.Values[value.Key] = value.Value;
             // Event-log texts in elog.txt, keyed by domain * 10000 + number.

@@ -41,7 +41,7 @@ namespace ABB.Robotics.RobotStudio.UI
 
         public bool Remove(object item)
         {
-            return item is WpfTreeNode node && Remove(node);
+            return item is WpfTreeNode node && base.Remove(node);
         }
 
         protected override void InsertItem(int index, WpfTreeNode item)
