@@ -28,7 +28,7 @@ namespace SafeMove2AddIn.Tests
             Assert.Equal(new[] { false, true, false, false, true, true },
                 new[] { "Elbow joint", "Elbow offset", "Serial number", "Lower bound", "Upper bound", "Base frame" }.Select(errors.HasParamterMessage));
             Assert.Equal("Unable to read the configuration parameter Elbow offset.", errors["Elbow offset"]);
-            Assert.Equal("Upper bound: the SafeMove value 180 differs from the controller configuration value 170.", errors["Upper bound"]);
+            Assert.Equal("Upper bound: the controller configuration value 180 differs from the SafeMove value 170.", errors["Upper bound"]);
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace SafeMove2AddIn.Tests
             errors.AddMessage("Elbow offset", "Unable to read the configuration parameter Elbow offset.");
             errors.ValidateParamter("Elbow offset", 0.5, 0.25);
 
-            Assert.Equal("Elbow offset: the SafeMove value 0.5 differs from the controller configuration value 0.25.", errors["Elbow offset"]);
+            Assert.Equal("Elbow offset: the controller configuration value 0.5 differs from the SafeMove value 0.25.", errors["Elbow offset"]);
         }
     }
 }

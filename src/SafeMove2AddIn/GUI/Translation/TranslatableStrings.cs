@@ -104,10 +104,10 @@ namespace SafeMove2AddIn.GUI.Translation
         public string CONTEXT_ZONE_Translate => "Translate";
 
         public string ERROR_AutoGenerateZone_TooFewToolPoints => "The recorded simulation has too few tool points to generate a zone.";
-        public string ERROR_CFGParameterDiffer_CFGMovedBy => "The robot is moved by another mechanism, but its base frame is not coordinated in the controller configuration.";
-        public string ERROR_CFGParameterDiffer_CFGNotMovedBy => "The robot is not moved by another mechanism, but its base frame is coordinated in the controller configuration.";
-        public string ERROR_CFGParameterDiffer_Format => "{0}: the SafeMove value {1} differs from the controller configuration value {2}.";
-        public string ERROR_CFGParameterDiffer_JointLimitNotFound_Format => "No joint limit found for joint {0} in the controller configuration.";
+        public string ERROR_CFGParameterDiffer_CFGMovedBy => "In the controller configuration the robot is moved by another mechanism, but its base frame is not coordinated in the SafeMove configuration.";
+        public string ERROR_CFGParameterDiffer_CFGNotMovedBy => "In the controller configuration the robot is not moved by another mechanism, but its base frame is coordinated in the SafeMove configuration.";
+        public string ERROR_CFGParameterDiffer_Format => "{0}: the controller configuration value {1} differs from the SafeMove value {2}.";
+        public string ERROR_CFGParameterDiffer_JointLimitNotFound_Format => "No joint limit found for joint {0} in the SafeMove configuration.";
         public string ERROR_CFGParameter_UnableToReadMeasurementChannelData => "Unable to read the measurement channel data from the controller configuration.";
         public string ERROR_CFGParameter_UnableToReadTransmissionData => "Unable to read the transmission data from the controller configuration.";
         public string ERROR_CouldNotFindController => "Could not find the controller.";

@@ -332,7 +332,10 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                     // As after the first read: the rebuilt joints get their CFG values in SI units, not as a user change.
                     using (new SafeMoveCommon.UndoRedo.SuspendUndoRedoGuard(this))
                     {
-                        this.PostReadCFGValues();
+                        foreach (var joint in this.Joints)
+                        {
+                            joint.PostReadCFGValues();
+                        }
                     }
                 }
             }
