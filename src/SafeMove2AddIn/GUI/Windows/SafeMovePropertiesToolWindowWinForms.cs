@@ -25,15 +25,15 @@ namespace SafeMove2AddIn.GUI.Windows
         private readonly PropertyGrid propertyGrid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
         private readonly FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
         private readonly List<ICommand> commands = new List<ICommand>();
+        private ToolTip toolTip = new ToolTip();
 
         static SafeMovePropertiesToolWindowWinForms()
         {
             // Nested view models expand, lists show their items, vectors are edited as text, signals are chosen from a list.
             TypeDescriptor.AddAttributes(typeof(ViewModelBase), new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
             TypeDescriptor.AddAttributes(typeof(UndoableWpfTreeNode), new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
-            foreach (var list in new[] { typeof(NotificationEnumerable<ZoneVertex>), typeof(NotificationEnumerable<JointRangeViewModel>),
-                typeof(NotificationEnumerable<JointToleranceViewModel>), typeof(NotificationEnumerable<PointGeometryViewModel>), typeof(NotificationEnumerable<ToolDataViewModel>) })
-                TypeDescriptor.AddAttributes(list, new TypeConverterAttribute(typeof(ListConverter)));
+            TypeDescriptor.AddAttributes(typeof(JointLimitViewModel), new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
+            TypeDescriptor.AddProvider(new GenericConverterProvider(), typeof(object));
             TypeDescriptor.AddAttributes(typeof(Vector3), new TypeConverterAttribute(typeof(VectorConverter)));
             TypeDescriptor.AddAttributes(typeof(Vector2D), new TypeConverterAttribute(typeof(VectorConverter)));
             TypeDescriptor.AddAttributes(typeof(SignalBaseViewModel<SafetyFunctionInfo>), new TypeConverterAttribute(typeof(SignalConverter)));
@@ -66,6 +66,7 @@ namespace SafeMove2AddIn.GUI.Windows
         /// <summary>
         /// One button per command of the node and of the object chosen in the grid. The node's commands run with
         /// the list item chosen in the grid (a vertex, a tool point), the chosen object's commands with the node.
+        /// A chosen tree node's commands are shown on its own node only.
         /// </summary>
         private void ShowCommands()
         {
@@ -73,23 +74,25 @@ namespace SafeMove2AddIn.GUI.Windows
                 command.CanExecuteChanged -= UpdateState;
             commands.Clear();
             buttons.Controls.Clear();
+            toolTip.Dispose();
+            toolTip = new ToolTip();
             var node = propertyGrid.SelectedObject;
             var rows = new List<GridItem>();
             for (var row = propertyGrid.SelectedGridItem; row?.PropertyDescriptor != null; row = row.Parent)
                 rows.Add(row);
             var items = rows.Where(r => r.PropertyDescriptor is ItemDescriptor).Select(r => r.Value).ToList();
             foreach (var command in Commands(node))
-                AddButton(command.Key, command.Value, items.FirstOrDefault(i => Takes(command.Value, i)));
-            var chosen = rows.Select(r => r.Value).FirstOrDefault(v => v != node && Commands(v).Any());
+                AddButton(node, command.Key, command.Value, items.FirstOrDefault(i => Takes(command.Value, i)));
+            var chosen = rows.Select(r => r.Value).FirstOrDefault(v => v != node && !(v is UndoableWpfTreeNode) && Commands(v).Any());
             foreach (var command in Commands(chosen))
-                AddButton(command.Key, command.Value, Takes(command.Value, node) ? node : null);
+                AddButton(chosen, command.Key, command.Value, Takes(command.Value, node) ? node : null);
             UpdateState(this, EventArgs.Empty);
         }
 
         private static IEnumerable<KeyValuePair<string, ICommand>> Commands(object value)
         {
             return value == null ? Enumerable.Empty<KeyValuePair<string, ICommand>>()
-                : TypeDescriptor.GetProperties(value).Cast<PropertyDescriptor>().Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType))
+                : TypeDescriptor.GetProperties(value).Cast<PropertyDescriptor>().Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType) && p.Name != "ToolTipOpenedCommand")
                     .Select(p => new KeyValuePair<string, ICommand>(p.Name, (ICommand)p.GetValue(value)));
         }
 
@@ -102,7 +105,11 @@ namespace SafeMove2AddIn.GUI.Windows
             return type.GetGenericArguments()[0].IsInstanceOfType(value);
         }
 
-        private void AddButton(string name, ICommand command, object parameter)
+        /// <summary>
+        /// Adds the button of the owner's command; when the owner has a sibling XToolTip of XCommand, the button shows it
+        /// as its tooltip, after the owner's ToolTipOpenedCommand has run.
+        /// </summary>
+        private void AddButton(object owner, string name, ICommand command, object parameter)
         {
             var button = new Button { Text = name.Replace("Command", ""), AutoSize = true, Tag = (Func<bool>)(() => command.CanExecute(parameter)) };
             button.Click += (o, e) =>
@@ -111,6 +118,22 @@ namespace SafeMove2AddIn.GUI.Windows
                 propertyGrid.Refresh();
                 ShowCommands();
             };
+            var tip = TypeDescriptor.GetProperties(owner)[name.Replace("Command", "ToolTip")];
+            if (tip != null)
+            {
+                var opened = (ICommand)TypeDescriptor.GetProperties(owner)["ToolTipOpenedCommand"]?.GetValue(owner);
+                toolTip.SetToolTip(button, (string)tip.GetValue(owner));
+                toolTip.Popup += (o, e) =>
+                {
+                    if (e.AssociatedControl != button)
+                        return;
+                    if (opened?.CanExecute(button) == true)
+                        opened.Execute(button);
+                    // Setting the text may raise Popup again: only a changed text is set.
+                    if (toolTip.GetToolTip(button) != (string)tip.GetValue(owner))
+                        toolTip.SetToolTip(button, (string)tip.GetValue(owner));
+                };
+            }
             command.CanExecuteChanged += UpdateState;
             commands.Add(command);
             buttons.Controls.Add(button);
@@ -120,6 +143,43 @@ namespace SafeMove2AddIn.GUI.Windows
         {
             foreach (Button button in buttons.Controls)
                 button.Enabled = ((Func<bool>)button.Tag)();
+        }
+
+        /// <summary>
+        /// Gives every <see cref="NotificationEnumerable{T}"/> the <see cref="ListConverter"/> and the parts of a
+        /// <see cref="JointSeparator{T}"/> the ExpandableObjectConverter, whatever their joint type; other types are described as before.
+        /// </summary>
+        private class GenericConverterProvider : TypeDescriptionProvider
+        {
+            public GenericConverterProvider() : base(TypeDescriptor.GetProvider(typeof(object)))
+            {
+            }
+
+            public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+            {
+                var descriptor = base.GetTypeDescriptor(objectType, instance);
+                for (var type = objectType; type != null; type = type.BaseType)
+                {
+                    var definition = type.IsGenericType ? type.GetGenericTypeDefinition() : null;
+                    if (definition == typeof(NotificationEnumerable<>))
+                        return new ConverterDescriptor(descriptor, new ListConverter());
+                    if (definition == typeof(JointSeparator<>) || definition == typeof(MechanismJointCollections<>) || definition == typeof(QuantifiedJointInfo<>))
+                        return new ConverterDescriptor(descriptor, new ExpandableObjectConverter());
+                }
+                return descriptor;
+            }
+        }
+
+        private class ConverterDescriptor : CustomTypeDescriptor
+        {
+            private readonly TypeConverter converter;
+
+            public ConverterDescriptor(ICustomTypeDescriptor parent, TypeConverter converter) : base(parent)
+            {
+                this.converter = converter;
+            }
+
+            public override TypeConverter GetConverter() => converter;
         }
 
         /// <summary>Shows the items of a list as its rows [00], [01], …</summary>

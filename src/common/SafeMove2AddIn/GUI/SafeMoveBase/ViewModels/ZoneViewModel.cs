@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 
 using ABB.Robotics.RobotStudio.Environment;
@@ -224,6 +225,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             get { return zoneValidator; }
         }
 
+        [Browsable(false)]
         public Vector2D TopBottomVector
         {
             get
