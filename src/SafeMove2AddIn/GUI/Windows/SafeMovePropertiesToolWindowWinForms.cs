@@ -118,8 +118,8 @@ namespace SafeMove2AddIn.GUI.Windows
                 propertyGrid.Refresh();
                 ShowCommands();
             };
-            var tip = TypeDescriptor.GetProperties(owner)[name.Replace("Command", "ToolTip")];
-            if (tip != null)
+            var tip = name.EndsWith("Command") ? TypeDescriptor.GetProperties(owner)[name.Replace("Command", "ToolTip")] : null;
+            if (tip?.PropertyType == typeof(string))
             {
                 var opened = (ICommand)TypeDescriptor.GetProperties(owner)["ToolTipOpenedCommand"]?.GetValue(owner);
                 toolTip.SetToolTip(button, (string)tip.GetValue(owner));
