@@ -26,7 +26,7 @@ namespace SafeMove2AddIn.GUI.AttachedProperties
 			FrameworkElement elem = depObj as FrameworkElement;
 			if (elem == null)
 				return;
-			if (e.OldValue != null && e.NewValue == null)
+			if (e.OldValue != null)
 			{
 				elem.ToolTipOpening -= Elem_ToolTipOpening;
 			}

@@ -20,7 +20,8 @@ namespace SafeMove2AddIn.GUI.Extensions
 
 					if (res == MessageBoxResult.Yes)
 					{
-						mechanicalUnitGroup.SaveToFile();
+						if (!mechanicalUnitGroup.SaveToFile())
+							return false;
 					}
 					else if (res == MessageBoxResult.Cancel)
 					{

@@ -27,9 +27,10 @@ namespace SafeMove2AddIn.GUI.ViewModels
         public Command PasteObjectCommand { get; private set; }
         public Command CutSelectedObjectCommand { get; private set; }
 
-        public SafeMoveToolWindowDataContext(Type controllerType)
+        public SafeMoveToolWindowDataContext(Type controllerType, WpfTreeModel safetyConfigurationTreeModel)
         {
             this.controllerType = controllerType;
+            SafetyConfigurationTreeModel = safetyConfigurationTreeModel;
 
             SafetyControllerManager.Instance.Added += safetyControllerManager_Added;
             SafetyControllerManager.Instance.Removed += safetyControllerManager_Removed;

@@ -39,6 +39,8 @@ namespace SafeMove2AddIn.GUI.Windows
             if (action != null)
                 action.PropertyChanged += Action_PropertyChanged;
             propertyGrid.SelectedObject = action;
+            foreach (var button in buttons.Controls.Cast<Control>().ToList())
+                button.Dispose();
             buttons.Controls.Clear();
             var commands = action == null ? Enumerable.Empty<PropertyDescriptor>()
                 : TypeDescriptor.GetProperties(action).Cast<PropertyDescriptor>().Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType));

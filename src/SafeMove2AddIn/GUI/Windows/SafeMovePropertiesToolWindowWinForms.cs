@@ -73,6 +73,8 @@ namespace SafeMove2AddIn.GUI.Windows
             foreach (var command in commands)
                 command.CanExecuteChanged -= UpdateState;
             commands.Clear();
+            foreach (var button in buttons.Controls.Cast<Control>().ToList())
+                button.Dispose();
             buttons.Controls.Clear();
             toolTip.Dispose();
             toolTip = new ToolTip();

@@ -18,6 +18,7 @@ namespace SafeMove2AddIn.GUI.Windows
         private readonly WpfTreeModel model;
         private readonly TreeView treeView = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         private readonly HashSet<INotifyCollectionChanged> watched = new HashSet<INotifyCollectionChanged>();
+        private System.Drawing.Font boldFont;
 
         public SafeMoveToolWindowWinForms(SafeMoveToolWindowDataContext dataContext)
         {
@@ -107,7 +108,7 @@ namespace SafeMove2AddIn.GUI.Windows
                 if (item.Text != text)
                     item.Text = text;
                 if (node != null && IsBold(node) != (item.NodeFont != null))
-                    item.NodeFont = item.NodeFont == null ? new System.Drawing.Font(treeView.Font, System.Drawing.FontStyle.Bold) : null;
+                    item.NodeFont = item.NodeFont == null ? boldFont ?? (boldFont = new System.Drawing.Font(treeView.Font, System.Drawing.FontStyle.Bold)) : null;
                 if (node != null)
                     Fill(item.Nodes, node.Children, node.Children, true, false);
                 else

@@ -141,8 +141,8 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups {
 				double cosAngleBetweenX =  toolAggregatedAxisX.Dot(toolAxisX);
 				double sinAngleBetweenZ = toolAggregatedAxisZ.Dot(toolAxisZ);
 
-				double angleBetweenX = Math.Acos(cosAngleBetweenX);
-				double angleBetweenZ = Math.Acos(sinAngleBetweenZ);
+				double angleBetweenX = Math.Acos(Math.Min(1, cosAngleBetweenX));
+				double angleBetweenZ = Math.Acos(Math.Min(1, sinAngleBetweenZ));
 				maxDegreesDiffX = maxDegreesDiffX < angleBetweenX ? angleBetweenX : maxDegreesDiffX;
 				maxDegreesDiffZ = maxDegreesDiffZ < angleBetweenZ ? angleBetweenZ : maxDegreesDiffZ;
 			}

@@ -68,9 +68,9 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.RibbonGroups
 
         #region Implementation of abstract inherited methods
 
-        protected override void SaveConfiguration(MechanicalUnitGroupViewModel mechanicalUnitGroup, string filename)
+        protected override bool SaveConfiguration(MechanicalUnitGroupViewModel mechanicalUnitGroup, string filename)
         {
-            mechanicalUnitGroup?.SaveToFile(filename);
+            return mechanicalUnitGroup.SaveToFile(filename);
         }
 
         protected override async Task OpenConfiguration(MechanicalUnitGroupViewModel mechanicalUnitGroup, string filename)
@@ -177,6 +177,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.RibbonGroups
                     await SafetyControllerFileTransfer.PutFile(mechanicalUnitGroup.Controller, tempFile, safetyConfigurationFile);
                     await RestartControllerWithQuestion(connection);
                 }
+                File.Delete(tempFile);
             }
             catch (Exception e)
             {

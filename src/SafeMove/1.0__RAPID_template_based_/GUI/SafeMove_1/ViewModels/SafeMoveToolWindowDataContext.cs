@@ -6,9 +6,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1
 {
     class SafeMoveToolWindowDataContext : ViewModels.SafeMoveToolWindowDataContext
     {
-        public SafeMoveToolWindowDataContext() : base(typeof(SafetyControllerConfigurationViewModel))
+        public SafeMoveToolWindowDataContext() : base(typeof(SafetyControllerConfigurationViewModel), new SafeMoveTreeModel<MechanicalUnitGroupViewModel>())
         {
-            SafetyConfigurationTreeModel = new SafeMoveTreeModel<MechanicalUnitGroupViewModel>();
         }
     }
 }

@@ -91,6 +91,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.RibbonGroups
                 await SafetyControllerFileTransfer.GetFile(selectedUnitGroup.Controller, configurationFileName, configurationFilename);
                 var usedPin = selectedUnitGroup.ReportPin;
                 RibbonGroupConfiguration.ShowReport(configurationFileName, usedPin);
+                File.Delete(configurationFileName);
             }
             catch (Exception ex)
             {

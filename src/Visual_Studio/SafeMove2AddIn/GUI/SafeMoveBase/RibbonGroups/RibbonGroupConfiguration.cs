@@ -20,7 +20,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
         protected CommandBarPopup popupTransfer;
     
         protected abstract void InitializeInternal();
-        protected abstract void SaveConfiguration(TMechanicalUnitGroup mechanicalUnitGroup, string filename);
+        protected abstract bool SaveConfiguration(TMechanicalUnitGroup mechanicalUnitGroup, string filename);
         protected abstract Task OpenConfiguration(TMechanicalUnitGroup mechanicalUnitGroup, string filename);
         protected abstract Task RestoreConfiguration(TMechanicalUnitGroup mechanicalUnitGroup, RobotStudio.Services.RobApi.RobControllerConnection connection);
         protected abstract Task ReadConfig(TMechanicalUnitGroup mechanicalUnitGroup);
@@ -141,9 +141,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
                 TranslatableStrings.Instance.MESSAGE_CAPTION_SaveBeforeLoading,
                 System.Windows.MessageBoxButton.YesNoCancel);
 
-            if (result == System.Windows.MessageBoxResult.Yes)
+            if (result == System.Windows.MessageBoxResult.Yes && !SaveConfiguration())
             {
-                SaveConfiguration();
+                result = System.Windows.MessageBoxResult.Cancel;
             }
 
             return result;
@@ -190,7 +190,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
             }
         }
 
-        private void SaveConfiguration()
+        private bool SaveConfiguration()
         {
             TMechanicalUnitGroup mechUnitGroup = MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.SelectedMechanicalUnitGroup;
 
@@ -204,9 +204,10 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
 
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    SaveConfiguration(mechUnitGroup, saveFileDialog.FileName);
+                    return SaveConfiguration(mechUnitGroup, saveFileDialog.FileName);
                 }
             }
+            return false;
         }
 
         private async Task OpenConfiguration()
