@@ -112,6 +112,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         TranslatableStrings.Instance.ERROR_UnableToWriteMotorCalibration,
                         TranslatableStrings.Instance.CAPTION_ERROR,
                         MessageBoxButton.OK);
+                    return;
                 }
             }
             else
@@ -120,6 +121,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                     TranslatableStrings.Instance.ERROR_UnableToGetControllerConnection,
                     TranslatableStrings.Instance.CAPTION_ERROR,
                     MessageBoxButton.OK);
+                return;
             }
 
             // Refresh the calibration state

@@ -112,6 +112,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                 if (joints.Contains(newValue.Id))
                 {
                     joints[newValue.Id] = newValue;
+                    allJoints[newValue.Id] = newValue;
                 }
             }
         }

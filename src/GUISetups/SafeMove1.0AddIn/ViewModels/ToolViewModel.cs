@@ -83,6 +83,9 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             };
             points.Removed += (o, a) =>
             {
+                foreach(PointGeometryViewModel point in a.Items)
+                    point.PropertyChanged -= point_propertyChanged;
+
                 PointsChanged(this, EventArgs.Empty);
             };
             points.Add(new PointGeometryViewModel(this, mechanicalUnitGroup, JointAttachmentInfo.Flange(this.AssociatedMechanism),

@@ -26,7 +26,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
         internal MLowspeed GetMonitoredDataModel()
         {
-            return new MLowspeed() { JointID = this.JointId, Tolerance = 0.1, Supervision = IsEnabled ? "enabled" : "disabled" };
+            return new MLowspeed() { JointID = this.JointId, Tolerance = Tolerance, Supervision = IsEnabled ? "enabled" : "disabled" };
         }
     }
 }

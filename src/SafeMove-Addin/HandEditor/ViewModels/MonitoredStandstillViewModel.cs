@@ -46,7 +46,10 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             {
                 ViolationFunction.TrySetSignal(set.Output_ID);
             }
-            UpdateJoints(set.MLowspeed.Select(s => new JointToleranceViewModel(this, s)));
+            if (set.MLowspeed != null)
+            {
+                UpdateJoints(set.MLowspeed.Select(s => new JointToleranceViewModel(this, s)));
+            }
         }
 
         public MonitoredStandstillViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, MLowspeedSet set)

@@ -83,6 +83,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1
 		{
 			if (TryGetRobControllerConnection(out RobControllerConnection connection))
 			{
+				elogLogger?.Dispose();
+				ElogProvider?.Dispose();
 				ElogProvider = await ElogProvider.Create(connection, 2, 450u, 494u);
 				elogLogger = new ELogLogger(ElogProvider);
 
@@ -99,6 +101,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1
 
 			if (ElogProvider != null)
 			{
+				elogParser?.Dispose();
 				elogParser = new SafeMove1ELogParser(ElogProvider, this);
 			}
 		}
@@ -107,9 +110,9 @@ namespace SafeMove2AddIn.GUI.SafeMove_1
 		{
 			base.Dispose();
 
-			elogLogger.Dispose();
+			elogLogger?.Dispose();
 
-			ElogProvider.Dispose();
+			ElogProvider?.Dispose();
 
 			if (elogParser != null)
 			{

@@ -448,8 +448,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
         {
             try
             {
+                var tools = await ToolDataViewModel.GetTools(this);
                 taskToolDataList.Clear();
-                taskToolDataList.AddRange(await ToolDataViewModel.GetTools(this));
+                taskToolDataList.AddRange(tools);
             }
             catch(RobApiException e)
             {

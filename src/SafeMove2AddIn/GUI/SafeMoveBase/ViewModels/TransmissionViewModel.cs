@@ -264,6 +264,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             rotatingMove = false;
             transm_Joint = 1.0f;
             decelerationRate = 1000.0;
+            startSpeedOffset = 100.0;
             delay = 200.0;
         }
 

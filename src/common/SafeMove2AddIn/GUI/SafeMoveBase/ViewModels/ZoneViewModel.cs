@@ -346,8 +346,8 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                 if (indicesArray.Length != newVerticesArray.Length)
                     throw new ArgumentException("The indices and new vertices lists must contain the same number of items");
 
-                if (indices.Any(i => i < 0 || i > Vertices.Count))
-                    throw new ArgumentException("Indices out of range, the indices must be in the range [0, NumVerticesInZone]");
+                if (indices.Any(i => i < 0 || i >= Vertices.Count))
+                    throw new ArgumentException("Indices out of range, the indices must be in the range [0, NumVerticesInZone)");
 
                 var updatedVertices = new List<ZoneVertex>();
                 PerformBatchUpdate(() =>
@@ -597,6 +597,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             {
                 var matrix = refCoordSysItem.GlobalMatrix;
                 matrix.Translation = zone.MechanicalUnitGroup.TaskFrameRefCoordSys.GlobalMatrix.MultiplyPoint(zone.GetCenter3D());
+                Matrix4 = matrix;
             }
 
             /// <summary>

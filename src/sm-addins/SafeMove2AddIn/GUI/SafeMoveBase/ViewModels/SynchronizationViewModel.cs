@@ -62,7 +62,18 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                     return;
                 }
 
-                RobotStudio.Services.RobApi.RobTypeJoint channelJoints = await connection.Motion.GetJointValues( mechVM.MechanicalUnitName );
+                RobotStudio.Services.RobApi.RobTypeJoint channelJoints;
+				try
+				{
+					channelJoints = await connection.Motion.GetJointValues( mechVM.MechanicalUnitName );
+				}
+				catch (Exception ex)
+				{
+					ABB.Robotics.RobotStudio.Diagnostics.ApplicationLogger.LogException( ex );
+					MockableMessageBox.ShowError( ex.Message, TranslatableStrings.Instance.CAPTION_ERROR,
+						System.Windows.MessageBoxButton.OK );
+					return;
+				}
 				double value = 0;
 				switch (mechanismJointId)
 				{

@@ -57,6 +57,8 @@ using SafeMove2AddIn.GUI.Translation;
                 {
                     Text += " (" + TranslatableStrings.Instance.TEXT_Occupied + ")";
                 }
+                RaisePropertyChanged("Text");
+                RaisePropertyChanged("IsOccupied");
             }
         }
 
