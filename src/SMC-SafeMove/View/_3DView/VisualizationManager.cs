@@ -58,6 +58,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView
         {
             if (typeof(TController).IsAssignableFrom(controller.GetType()))
             {
+                controller.MechanicalUnitGroups.Added -= MechanicalUnitGroups_Added;
+                controller.MechanicalUnitGroups.Removed -= MechanicalUnitGroups_Removed;
+
                 MechanicalUnitGroups_Removed(controller.MechanicalUnitGroups);
             }
         }

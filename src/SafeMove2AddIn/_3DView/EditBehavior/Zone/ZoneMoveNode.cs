@@ -83,7 +83,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
                 rotationMatrix = FreehandEditViewModel.CurrentRefCoordSys.Current.GlobalMatrix;
             }
 
-            Vector3 translationPosition = ViewModel.MechanicalUnitGroup.TaskFrameRefCoordSys.GlobalMatrix.MultiplyPoint(GetPosition());
+            Vector3 translationPosition = LocalMatrixInWordCoords.MultiplyPoint(GetPosition());
             rotationMatrix.Translation = translationPosition;
             Graphic.Matrix = rotationMatrix;
         }

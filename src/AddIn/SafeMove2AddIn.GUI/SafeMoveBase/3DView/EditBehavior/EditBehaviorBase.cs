@@ -45,7 +45,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior
         {
             this.viewModel = viewModel;
             performResizeTaskRun = true;
-            performResizeTask = Task.Factory.StartNew(PerformResizeWorker, TaskCreationOptions.LongRunning);
+            performResizeTask = Task.Factory.StartNew(PerformResizeWorker, TaskCreationOptions.LongRunning).Unwrap();
             performResizeReadWriteLock = new System.Threading.ReaderWriterLockSlim();
             Initialize(geometry);
         }
@@ -158,9 +158,10 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior
                 performResizeReadWriteLock.PerformActionWithWriteLock(() =>
                 {
                     performResizeHasNewMousePosition = false;
+                    var editEnded = isEditing;
                     isEditing = false;
                     UndoRedoHelper.IsUndoSuspended = false;
-                    if (selectedEditNode != null)
+                    if (editEnded && selectedEditNode != null)
                     {
                         selectedEditNode.EndEdit();
                         if (beforeEditBegunViewModelBackup != null)
@@ -269,7 +270,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior
             }
         }
 
-        private async void PerformResizeWorker()
+        private async Task PerformResizeWorker()
         {
 
             while (performResizeTaskRun)

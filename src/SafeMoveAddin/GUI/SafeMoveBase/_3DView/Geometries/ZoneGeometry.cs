@@ -332,6 +332,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             var scale = Math.Min(1,
                 Math.Min(Zone.Height / maxDecalSize, wallLength / decalsCumulatedSize));
             var sideNormal = (pointBottomRight - pointTopRight).Cross(pointBottomLeft - pointTopRight);
+            sideNormal.Normalize();
             var sideNormalOffset = sideNormal * 0.001; //To prevent Z-fighting
             //Top position
             double decalSize = maxDecalSize * scale;

@@ -36,7 +36,8 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 
                 int whiteBorderWidth = (int)Math.Max(2, whiteBorderRation * size) + 4;
                 int whiteBuffer2 = whiteBorderWidth / 2;
-                g.DrawEllipse(new System.Drawing.Pen(NCSColors.White, whiteBorderWidth), whiteBuffer2 + 1, whiteBuffer2 + 1, size - (whiteBorderWidth + 2), size - (whiteBorderWidth + 2));
+                using (var whitePen = new System.Drawing.Pen(NCSColors.White, whiteBorderWidth))
+                    g.DrawEllipse(whitePen, whiteBuffer2 + 1, whiteBuffer2 + 1, size - (whiteBorderWidth + 2), size - (whiteBorderWidth + 2));
 
                 var buffer = 1;
                 g.DrawEllipse(ncsBlackPen, 1, 1, size - 2, size - 2);
@@ -48,13 +49,17 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                 var borderPen = new System.Drawing.Pen(config.borderColor, (int)(size * config.penWidthRation));
                 var halfWidth = (int)(borderPen.Width / 2.0f);
                 g.DrawEllipse(borderPen, totalOuterBuffer + halfWidth, totalOuterBuffer + halfWidth, size - 2 * totalOuterBuffer - borderPen.Width, size - 2 * totalOuterBuffer - borderPen.Width);
+                borderPen.Dispose();
 
                 totalOuterBuffer += halfWidth;
 
                 System.Drawing.SizeF size_text;
-                var textFont = FindFontSize(g, text, new System.Drawing.Font("Arial", 16, System.Drawing.FontStyle.Bold), size - 2 * (totalOuterBuffer + whiteBuffer), out size_text);
-                var point_text = new System.Drawing.PointF(size / 2 - size_text.Width / 2f, size / 2 - size_text.Height / 2f);
-                g.DrawString(text, textFont, config.textBrush, point_text);
+                using (var baseFont = new System.Drawing.Font("Arial", 16, System.Drawing.FontStyle.Bold))
+                using (var textFont = FindFontSize(g, text, baseFont, size - 2 * (totalOuterBuffer + whiteBuffer), out size_text))
+                {
+                    var point_text = new System.Drawing.PointF(size / 2 - size_text.Width / 2f, size / 2 - size_text.Height / 2f);
+                    g.DrawString(text, textFont, config.textBrush, point_text);
+                }
             }
             return bitmap;
         }
@@ -72,6 +77,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             do
             {
                 int c = Min + ((Max - Min) / 2);
+                ret?.Dispose();
                 ret = new System.Drawing.Font(baseFont.FontFamily, c, baseFont.Style, System.Drawing.GraphicsUnit.Pixel, baseFont.GdiCharSet, baseFont.GdiVerticalFont);
                 resultingStringSize = g.MeasureString(str, ret);
 
@@ -80,7 +86,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                     Min = c;
                 else
                     Max = c;
-            } while (Max > Min + 1);
+            } while (Max > Min + 1 || ret.Size != Min); // end on the largest size that fits
 
             return ret;
         }

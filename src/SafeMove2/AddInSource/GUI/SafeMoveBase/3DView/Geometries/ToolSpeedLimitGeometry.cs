@@ -69,13 +69,13 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         void ResbuildSpeedSigns()
         {
             RemoveDecals();
-            int converted = (int)RobotStudio.API.Internal.QuantityEx.Velocity.ActiveMeasuringUnit.ConvertFromSI(sts.MaxSpeed);
+            int converted = (int)Math.Round(RobotStudio.API.Internal.QuantityEx.Velocity.ActiveMeasuringUnit.ConvertFromSI(sts.MaxSpeed));
             var maxHud = BuildSpeedSign(converted, SignType.MaximumSpeed);
             maxSpeedDecal = new Decal(0.2, maxHud, 2);
             Label = string.Format(TranslatableStrings.Instance.LABEL3D_ToolSpeedMaxSpeed_Format, converted);
             if (sts.MinSpeed.HasValue)
             {
-                int converted2 = (int)RobotStudio.API.Internal.QuantityEx.Velocity.ActiveMeasuringUnit.ConvertFromSI(sts.MinSpeed.Value);
+                int converted2 = (int)Math.Round(RobotStudio.API.Internal.QuantityEx.Velocity.ActiveMeasuringUnit.ConvertFromSI(sts.MinSpeed.Value));
                 var minHud = BuildSpeedSign(converted2, SignType.MinimumSpeed);
                 minSpeedDecal = new Decal(0.2, minHud, 3);
                 AddDecal(minSpeedDecal);

@@ -196,7 +196,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             set
             {
                 attachedToJoint = value;
-                AttachToJoint();
+                DrawGraphic();
             }
         }
 
@@ -382,6 +382,11 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             {
                 Application.Current.Dispatcher.RunActionInMainThread(() =>
                 {
+                    if (disposed)
+                    {
+                        return;
+                    }
+
                     DeleteTemporaryGraphics();
                     DeleteLabelGraphic();
 

@@ -165,7 +165,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 
             foreach (JointRangeViewModel jr in axesRange.JointRanges)
             {
-                SafetyGeometryBase geom = jointRangeGeometries.FirstOrDefault(g => g.AttachedToJoint.JointId == jr.JointId);
+                SafetyGeometryBase geom = jointRangeGeometries.FirstOrDefault(g => g.ViewModel == jr);
 
                 if (geom != null)
                 {

@@ -101,7 +101,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView.Geometries
 
             foreach (PointGeometryViewModel point in tool.Points)
             {
-                PointGeometry pointGeometry = new PointGeometry(point, DefaultColors.PositionSupervisionPoints, point.Text);
+                PointGeometry pointGeometry = new PointGeometry(point, color, point.Text);
                 pointGeometry.ForceDrawLabel = showLabels;
                 AttachGeometry(pointGeometry);
             }

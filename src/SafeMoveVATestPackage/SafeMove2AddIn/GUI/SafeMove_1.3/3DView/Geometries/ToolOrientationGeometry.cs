@@ -47,6 +47,10 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView.Geometries
         {
             base.Dispose();
             toolOrientation.PropertyChanged -= toolOrientation_PropertyChanged;
+            if (TrackedSafetyGeometryBase.TryGetGeometry(toolOrientation.Zone, out zoneGeometry))
+            {
+                RemoveDecals();
+            }
         }
 
         #region private methods

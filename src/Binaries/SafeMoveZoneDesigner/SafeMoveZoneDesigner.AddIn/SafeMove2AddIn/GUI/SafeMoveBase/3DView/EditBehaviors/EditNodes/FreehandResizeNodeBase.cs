@@ -38,7 +38,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.EditNodes
         protected override void CreateTemporaryGraphics()
         {
             double line = Value * 0.15;
-            double head = Math.Min(Math.Max(Value * 20, 100), 4);
+            double head = Math.Max(Math.Min(Value * 20, 100), 4);
 
             Graphic = TemporaryGraphicsGenerator.DrawArrow(Direction * (Value / 2), Direction * -(Value / 2), line,
                                                            head, OriginalColor);

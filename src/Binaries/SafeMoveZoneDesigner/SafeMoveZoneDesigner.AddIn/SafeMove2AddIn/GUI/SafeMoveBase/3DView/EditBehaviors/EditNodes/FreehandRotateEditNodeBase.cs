@@ -47,7 +47,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.EditNodes
 
         public override void PerformResize(Point mousePos, AxisToMove axisToMove)
         {
-            if (FreehandEditViewModel.CurrentRefCoordSys != null && FreehandEditViewModel.CurrentRefCoordSys.Current == null) { return; } // jump over if no Tracker is available
+            if (FreehandEditViewModel.CurrentRefCoordSys == null || FreehandEditViewModel.CurrentRefCoordSys.Current == null) { return; } // jump over if no Tracker is available
             Ray rayFromClick = GraphicControl.ActiveGraphicControl.RayFromPoint(mousePos.X, mousePos.Y);
 
             Vector3 rotationPoint = FreehandEditViewModel.CurrentRefCoordSys.Current.GlobalMatrix.Translation;
