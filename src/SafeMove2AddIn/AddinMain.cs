@@ -220,6 +220,7 @@ namespace SafeMove2AddIn
                     catch (Exception e)
                     {
                         ApplicationLogger.LogException(e);
+                        return false;
                     }
                 }
             }

@@ -33,7 +33,16 @@ namespace SafeMoveCommon.UndoRedo
         public static bool PerformFunctionWithUndo(string undoStepName, Func<bool> function, bool catchExceptions = false)
         {
             if (IsUndoSuspended)
-                return function();
+            {
+                try
+                {
+                    return function();
+                }
+                catch when (catchExceptions)
+                {
+                    return false;
+                }
+            }
 
             UndoContext context = Project.UndoContext;
             context.BeginUndoStep(undoStepName);

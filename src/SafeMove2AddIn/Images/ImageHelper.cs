@@ -15,7 +15,7 @@ namespace SafeMove2AddIn.Images
 	{
 		private static string[] paths = new string[] {
 			"pack://application:,,,/SafeMove2AddIn;component/Images/",
-			"pack://application:,,,/RobotStudio;components/CommandImages",
+			"pack://application:,,,/RobotStudio;component/CommandImages/",
 		};
 
 		public static Image GetCommandImage(string commandId)
@@ -52,7 +52,7 @@ namespace SafeMove2AddIn.Images
 				try
 				{
 					var uri = new Uri(path + filename);
-					Application.GetResourceStream(uri);
+					Application.GetResourceStream(uri).Stream.Dispose();
 					filenameToUriDict.Add(lfilename, uri);
 					return uri;
 				}

@@ -67,7 +67,7 @@ namespace SafeMove2AddIn
         public bool TryGetController<TController>(Guid systemId, out TController controller)
          where TController : SafetyControllerConfigurationViewModel
         {
-            controller = controllers.Where(c => c.SystemId == systemId).FirstOrDefault() as TController;
+            controller = controllersLock.PerformFunctionWithReadLock(() => controllers.Where(c => c.SystemId == systemId).FirstOrDefault()) as TController;
             return controller != null;
         }
 
@@ -144,6 +144,10 @@ namespace SafeMove2AddIn
         private void RemoveSafetyController(ControllerObjectReference controllerObjectReference)
         {
             controllersWithSafeMoveInRS.Remove(controllerObjectReference.SystemId);
+            if (controllerObjectReference.RobControllerConnection != null)
+            {
+                controllerObjectReference.RobControllerConnection.ConnectionStateChanged -= RobControllerConnection_ConnectionStateChanged;
+            }
 
             SafetyControllerConfigurationViewModel existingController;
             if (TryGetController(controllerObjectReference.SystemId, out existingController))
@@ -214,10 +218,12 @@ namespace SafeMove2AddIn
 
             try
             {
+                controllerObjectReference.RobControllerConnection.ConnectionStateChanged -= RobControllerConnection_ConnectionStateChanged;
                 controllerObjectReference.RobControllerConnection.ConnectionStateChanged += RobControllerConnection_ConnectionStateChanged;
 
                 if (!controllerObjectReference.RobControllerConnection.IsConnected)
                 {
+                    disconnectedControllers.Add(controllerObjectReference.SystemId);
                     return;
                 }
 
@@ -284,7 +290,7 @@ namespace SafeMove2AddIn
             var systemId = Guid.Parse(connection.ControllerInfo.SystemId);
 
             // Find the assosiated controller
-            var controllerViewModel = controllers.FirstOrDefault(c => c.SystemId == systemId);
+            var controllerViewModel = controllersLock.PerformFunctionWithReadLock(() => controllers.FirstOrDefault(c => c.SystemId == systemId));
 
             if (connection.IsConnected && disconnectedControllers.Contains(systemId))
             {

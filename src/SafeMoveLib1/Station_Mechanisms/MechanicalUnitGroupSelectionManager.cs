@@ -88,7 +88,7 @@ namespace SafeMove2AddIn
 
                 this.selectedMechanicalUnitGroup = value;
 
-                if (!this.isInternalSelection)
+                if (!this.isInternalSelection && value != null)
                 {
                     if (value.Controller.IsStationVC)
                     {
@@ -192,6 +192,11 @@ namespace SafeMove2AddIn
                     && this.selectedMechanicalUnitGroupInRemoteControllerDict[typedRobot.Controller] == typedRobot)
                 {
                     this.selectedMechanicalUnitGroupInRemoteControllerDict.Remove(typedRobot.Controller);
+                }
+
+                if (this.selectedMechanicalUnitGroup == typedRobot)
+                {
+                    this.SelectedMechanicalUnitGroup = null;
                 }
             }
         }

@@ -148,6 +148,9 @@ namespace SafeMove2AddIn.Tests
             Assert.Equal(0, zone.Top);
             Assert.False(Project.UndoContext.IsInUndoStep);
             Assert.False(Project.UndoContext.CanUndo);
+
+            UndoRedoHelper.IsUndoSuspended = true;
+            Assert.False(UndoRedoHelper.PerformFunctionWithUndo("Drag", () => throw new ArgumentException(), true));
         }
     }
 }

@@ -104,10 +104,15 @@ namespace SafeMove2AddIn
                             success = Pos.TryParse("[" + posStringArray[i] + "]", out posTemp);
                             if (!success)
                             {
+                                error = TranslatableStrings.Instance.ERROR_RAPIDImport_UnableToReadRAPIDData;
                                 break;
                             }
                             points.Add(new Vector3(posTemp.X, posTemp.Y, posTemp.Z));
                         }
+                    }
+                    else
+                    {
+                        error = TranslatableStrings.Instance.ERROR_RAPIDImport_UnableToReadRAPIDData;
                     }
                 }
                 catch

@@ -26,5 +26,11 @@ namespace SafeMove2AddIn
         {
             Initialize(MechanicalUnitGroupSelectionManager<MechanicalUnitGroupViewModel>.Instance.SelectedMechanicalUnitGroup);
         }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            MechanicalUnitGroupSelectionManager<MechanicalUnitGroupViewModel>.Instance.SelectedMechanicalUnitGroupChanged -= Instance_SelectedMechanicalUnitGroupChanged;
+        }
     }
 }
