@@ -150,7 +150,9 @@ namespace SafeMove2AddIn.Tests
             Assert.False(Project.UndoContext.CanUndo);
 
             UndoRedoHelper.IsUndoSuspended = true;
-            Assert.False(UndoRedoHelper.PerformFunctionWithUndo("Drag", () => throw new ArgumentException(), true));
+            result = UndoRedoHelper.PerformFunctionWithUndo("Drag", () => throw new ArgumentException(), true);
+            UndoRedoHelper.IsUndoSuspended = false;
+            Assert.False(result);
         }
     }
 }

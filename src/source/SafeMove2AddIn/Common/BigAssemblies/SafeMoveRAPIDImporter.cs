@@ -58,7 +58,11 @@ namespace SafeMove2AddIn
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    error = TranslatableStrings.Instance.ERROR_RAPIDImport_UnableToReadRAPIDData;
+                    return false;
+                }
 
                 if (!SimplePolygon2D.IsSimplePolygon(vertices))
                 {

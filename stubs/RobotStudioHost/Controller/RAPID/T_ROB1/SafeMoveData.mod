@@ -8,4 +8,9 @@ MODULE SafeMoveData
     CONST robtarget pSTZ_Set_1_Pos_2:=[[800,-300,0],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
     CONST robtarget pSTZ_Set_1_Pos_3:=[[800,300,1000],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
     CONST robtarget pSTZ_Set_1_Pos_4:=[[300,300,1000],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
+    ! The unused corners hold -9999.
+    CONST robtarget pSTZ_Set_1_Pos_5:=[[-9999,-9999,0],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
+    CONST robtarget pSTZ_Set_1_Pos_6:=[[-9999,-9999,0],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
+    CONST robtarget pSTZ_Set_1_Pos_7:=[[-9999,-9999,0],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
+    CONST robtarget pSTZ_Set_1_Pos_8:=[[-9999,-9999,0],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]];
 ENDMODULE
