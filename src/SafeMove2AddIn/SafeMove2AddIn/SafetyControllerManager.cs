@@ -290,7 +290,7 @@ namespace SafeMove2AddIn
             var systemId = Guid.Parse(connection.ControllerInfo.SystemId);
 
             // Find the assosiated controller
-            var controllerViewModel = controllersLock.PerformFunctionWithReadLock(() => controllers.FirstOrDefault(c => c.SystemId == systemId));
+            TryGetController(systemId, out SafetyControllerConfigurationViewModel controllerViewModel);
 
             if (connection.IsConnected && disconnectedControllers.Contains(systemId))
             {
