@@ -147,13 +147,13 @@ namespace SafeMove2AddIn
         }
     }
 
-    public class WorldRefCoordSystemIem : TransformRefCoordSysItemEx
+    public class WorldRefCoordSystemItem : TransformRefCoordSysItemEx
     {
-        public static WorldRefCoordSystemIem Instance { get; private set; }
+        public static WorldRefCoordSystemItem Instance { get; private set; }
 
-        static WorldRefCoordSystemIem()
+        static WorldRefCoordSystemItem()
         {
-            Instance = new WorldRefCoordSystemIem(GUI.Translation.TranslatableStrings.Instance.Text_RefCoordSys_World);
+            Instance = new WorldRefCoordSystemItem(GUI.Translation.TranslatableStrings.Instance.Text_RefCoordSys_World);
         }
 
         protected override Transform Transform
@@ -168,7 +168,7 @@ namespace SafeMove2AddIn
             }
         }
 
-        private WorldRefCoordSystemIem(string text)
+        private WorldRefCoordSystemItem(string text)
             : base(text)
         {
             ABB.Robotics.RobotStudio.Project.ActiveProjectChanged += Station_ActiveProjectChanged;

@@ -13,7 +13,7 @@ namespace SafeMove2AddIn
 
             if (AppConfiguration.FeatureLevel != FeatureLevel.LevelA)
             {
-                Items.Add(WorldRefCoordSystemIem.Instance);
+                Items.Add(WorldRefCoordSystemItem.Instance);
                 Items.Add(UCSRefCoordSystemItem.Instance);
             }
             Items.Add(new RobotBaseFrameRefCoordSystemItem(mechanicalUnitGroup));

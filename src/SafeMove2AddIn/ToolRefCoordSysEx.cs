@@ -13,7 +13,7 @@ namespace SafeMove2AddIn
             if (AppConfiguration.FeatureLevel != FeatureLevel.Basic)
             {
                 Items.Insert(0, LocalRefCoordSystemItem.Instance);
-                Items.Add(WorldRefCoordSystemIem.Instance);
+                Items.Add(WorldRefCoordSystemItem.Instance);
                 Items.Add(UCSRefCoordSystemItem.Instance);
                 Items.Add(SelectedMechanismFlangeRefCoordSystemItem.Instance);
             }

@@ -14,7 +14,7 @@ namespace SafeMove2AddIn
 
             if (AppConfiguration.FeatureLevel != FeatureLevel.LevelA)
             {
-                Items.Add(new TaskFrame2DCompatibleRefCoordSysWrapper(mechanicalUnitGroup, WorldRefCoordSystemIem.Instance));
+                Items.Add(new TaskFrame2DCompatibleRefCoordSysWrapper(mechanicalUnitGroup, WorldRefCoordSystemItem.Instance));
                 Items.Add(new TaskFrame2DCompatibleRefCoordSysWrapper(mechanicalUnitGroup, UCSRefCoordSystemItem.Instance));
             }
             Items.Add(new TaskFrame2DCompatibleRefCoordSysWrapper(mechanicalUnitGroup, new RobotBaseFrameRefCoordSystemItem(mechanicalUnitGroup)));
