@@ -124,7 +124,7 @@ namespace SafeMove2AddIn
 
                 });
 
-                RibbonTab rapidSimuate = UIEnvironment.RibbonTabs.FirstOrDefault(r => r.Id.Equals("Controller"));
+                RibbonTab rapidSimulate = UIEnvironment.RibbonTabs.FirstOrDefault(r => r.Id.Equals("Controller"));
 
 
                 ViolationsWindow = new ToolWindow("SafeMove_ViolationsWindow") { Caption = GUI.Translation.TranslatableStrings.Instance.CAPTION_SafeMoveViolationsWindow, DefaultTabVisibility = false };
@@ -134,8 +134,8 @@ namespace SafeMove2AddIn
 
                 ViolationsWindow.SetTabVisibility(SafeMoveRibbonTab, true);
 
-                if (rapidSimuate != null)
-                    ViolationsWindow.SetTabVisibility(rapidSimuate, true);
+                if (rapidSimulate != null)
+                    ViolationsWindow.SetTabVisibility(rapidSimulate, true);
 
                 ViolationsWindow.CloseButtonBehavior = CloseButtonBehavior.HideOnClose;
                 ViolationsWindow.Control = new GUI.Windows.SafeMoveViolationsWinForms(new GUI.ViewModels.SafeMoveViolationsDataContexBase());

@@ -47,9 +47,9 @@ namespace SafeMove2AddIn.ELog
 
 		protected abstract void ParseMessage(RobEventLogMessageEx message);
 
-		private void RemoveMessage(RobEventLogMessageEx mesage)
+		private void RemoveMessage(RobEventLogMessageEx message)
 		{
-			RemoveViolation(violations, mesage.OriginalMessage.SeqNo);
+			RemoveViolation(violations, message.OriginalMessage.SeqNo);
 		}
 
 		private bool RemoveViolation<T>(IList<T> list, uint sequenceNumber) where T : ViolationBase

@@ -17,7 +17,7 @@ namespace SafeMove2AddIn.Recording
 		protected Matrix4 invertedTaskFrame;
 
 		private double[] previousJointPositions;
-		private bool isFirstMeasuremnet;
+		private bool isFirstMeasurement;
 
 		public MechanismRecorder(MechanismViewModel mechanismVM)
 		{
@@ -53,7 +53,7 @@ namespace SafeMove2AddIn.Recording
 				if (this.JointRanges[i].Upper < jointValues[i])
 					this.JointRanges[i].Upper = jointValues[i];
 
-				if (!isFirstMeasuremnet)
+				if (!isFirstMeasurement)
 				{
 					var speed = Math.Abs(jointValues[i] - previousJointPositions[i]) / ((currentTime - previousTime) / 1000.0); // in radians equals rad/s
 
@@ -64,7 +64,7 @@ namespace SafeMove2AddIn.Recording
 				previousJointPositions[i] = jointValues[i];
 			}
 
-			isFirstMeasuremnet = false;
+			isFirstMeasurement = false;
 		}
 
 		public virtual void Dispose()
@@ -79,7 +79,7 @@ namespace SafeMove2AddIn.Recording
 			if (mechanism == null)
 				return;
 
-			isFirstMeasuremnet = true;
+			isFirstMeasurement = true;
 			this.JointSpeeds = new JointValueRange[mechanismVM.JointLimits.Count];
 			this.JointRanges = new JointValueRange[mechanismVM.JointLimits.Count];
 			this.previousJointPositions = new double[mechanismVM.JointLimits.Count];

@@ -12,7 +12,7 @@ namespace SafeMove2AddIn.ELog.SafeMove1
         public ELogLogger(ElogProvider elogProvider)
         {
             this.elogProvider = elogProvider;
-            this.LoggMessages(elogProvider.SafeMoveELogMessages);
+            this.LogMessages(elogProvider.SafeMoveELogMessages);
             elogProvider.SafeMoveELogMessages.Added += this.SafeMoveELogMessages_Added;
         }
 
@@ -23,10 +23,10 @@ namespace SafeMove2AddIn.ELog.SafeMove1
 
         private void SafeMoveELogMessages_Added(object sender, ListEventArgs<SafeMove2AddIn.ELog.RobEventLogMessageEx> e)
         {
-            this.LoggMessages(e.Items);
+            this.LogMessages(e.Items);
         }
 
-        private void LoggMessages(IEnumerable<SafeMove2AddIn.ELog.RobEventLogMessageEx> messages)
+        private void LogMessages(IEnumerable<SafeMove2AddIn.ELog.RobEventLogMessageEx> messages)
         {
             foreach (SafeMove2AddIn.ELog.RobEventLogMessageEx message in messages)
             {
