@@ -37,7 +37,7 @@ namespace SafeMove2AddIn
         /// <returns>The meter value.</returns>
         public static double ConvertMilliMeterToMeter(this double mm)
         {
-            return mm / 1000;
+            return mm / MM_PER_METER;
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace SafeMove2AddIn
         /// <returns>The millimeter value.</returns>
         public static double ConvertMeterToMilliMeter(this double m)
         {
-            return m * 1000;
+            return m * MM_PER_METER;
         }
     }
 }
