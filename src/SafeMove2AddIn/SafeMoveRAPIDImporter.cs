@@ -18,8 +18,6 @@ namespace SafeMove2AddIn
             polygon = null;
             error = string.Empty;
 
-            int id = zoneId;
-
             Module module;
 
             if (TryGetSafeMoveModule(mechanicalUnitGroup, out module))
@@ -33,7 +31,7 @@ namespace SafeMove2AddIn
                     for (int i = 1; i <= mechanicalUnitGroup.Controller.MaximumVerticesInZones; i++)
                     {
                         RobTarget zonePosRobTarget;
-                        bool success = RobTarget.TryParse(module.GetRapidData(new string[] { variablePrefix + id.ToString() + "_Pos_" + i.ToString() }).StringValue, out zonePosRobTarget);
+                        bool success = RobTarget.TryParse(module.GetRapidData(new string[] { variablePrefix + zoneId.ToString() + "_Pos_" + i.ToString() }).StringValue, out zonePosRobTarget);
                         if (success)
                         {
                             var pos = zonePosRobTarget.Trans;
