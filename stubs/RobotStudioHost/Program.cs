@@ -65,7 +65,7 @@ namespace RobotStudioHost
             CommandBarButton.FromID("OnlineMonitor").ExecuteCommand += (o, e) =>
             {
                 var onlineMonitor = new OnlineMonitorCtrl(Guid.Parse(connection.ControllerInfo.SystemId), new GraphicControl(),
-                    new System.Collections.Generic.Dictionary<string, Mechanism> { { "ROB_1", robot }, { "STN1", positioner } });
+                    new Dictionary<string, Mechanism> { { "ROB_1", robot }, { "STN1", positioner } });
                 UIEnvironment.Windows.Add(new ToolWindow("OnlineMonitor") { Caption = "Online Monitor", Control = onlineMonitor });
                 onlineMonitor.CreateControl();
             };
