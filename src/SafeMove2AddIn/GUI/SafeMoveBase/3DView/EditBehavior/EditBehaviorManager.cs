@@ -113,7 +113,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior
             {
                 if (currentEditBehavior == null || !currentEditBehavior.GraphicPick(sender, e))
                 {
-                    var tempGraphicGeometry = SafetyGeometryBase.EditableGeomatries.Where(eg => eg.ContainsGraphic(e.PickedTemporaryGraphic)).FirstOrDefault();
+                    var tempGraphicGeometry = SafetyGeometryBase.EditableGeometries.Where(eg => eg.ContainsGraphic(e.PickedTemporaryGraphic)).FirstOrDefault();
                     Deselect();
                     if (tempGraphicGeometry != null)
                     {

@@ -40,7 +40,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 
         protected abstract void CreateTemporaryGraphics();
 
-        public static IEnumerable<SafetyGeometryBase> EditableGeomatries => editableGeometries;
+        public static IEnumerable<SafetyGeometryBase> EditableGeometries => editableGeometries;
 
         static SafetyGeometryBase()
         {
