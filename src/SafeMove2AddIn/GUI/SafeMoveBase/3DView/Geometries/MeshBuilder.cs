@@ -22,7 +22,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         /// <param name="faceFlags">The triangle mesh flags building the mesh face</param>
         /// <param name="drawFacesToCenter">If the partial sphere does not include the first angle, should a traingle mesh be added to cover the "open sphere"</param>
         /// <returns>The resulting partial sphere with material and vertices</returns>
-        public static IEnumerable<MeshFace> CreateParitalSphere(Vector3 offset, double radius, double minXYAngle, double maxXYAngle, double minXZAngle, double maxXZAngle, int numXYSegments, int numXZSegments,
+        public static IEnumerable<MeshFace> CreatePartialSphere(Vector3 offset, double radius, double minXYAngle, double maxXYAngle, double minXZAngle, double maxXZAngle, int numXYSegments, int numXZSegments,
                                                                 Material faceMaterial, MeshFlags faceFlags, bool drawFacesToCenter = false)
         {
             var meshFaces = new List<MeshFace>();

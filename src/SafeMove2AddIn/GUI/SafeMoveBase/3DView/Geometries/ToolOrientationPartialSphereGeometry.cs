@@ -82,7 +82,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             }
             Matrix4 m = baseTransform * r;
 
-            MeshBody meshBody = new MeshBody(MeshBuilder.CreateParitalSphere(new Vector3(), radius,
+            MeshBody meshBody = new MeshBody(MeshBuilder.CreatePartialSphere(new Vector3(), radius,
                 0, 2 * Math.PI, Math.PI / 2 - tolerance, Math.PI / 2, 15, 15, new Material(color), MeshFlags.DoubleSided, true));
 
           
