@@ -19,7 +19,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
     {
         public override string UndoName { get { return TranslatableStrings.Instance.UNDO_ZoneMove; } }
 
-        private Matrix4 LocalMatrixInWordCoords
+        private Matrix4 LocalMatrixInWorldCoords
         {
             get
             {
@@ -83,7 +83,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
                 rotationMatrix = FreehandEditViewModel.CurrentRefCoordSys.Current.GlobalMatrix;
             }
 
-            Vector3 translationPosition = LocalMatrixInWordCoords.MultiplyPoint(GetPosition());
+            Vector3 translationPosition = LocalMatrixInWorldCoords.MultiplyPoint(GetPosition());
             rotationMatrix.Translation = translationPosition;
             Graphic.Matrix = rotationMatrix;
         }
