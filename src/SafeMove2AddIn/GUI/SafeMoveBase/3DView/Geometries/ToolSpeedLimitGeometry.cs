@@ -26,7 +26,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             this.sts = sts;
             this.width = width;
             sts.PropertyChanged += sts_PropertyChanged;
-            ResbuildSpeedSigns();
+            RebuildSpeedSigns();
 
             IsLabelVisible = false;
             IsEditable = false;
@@ -57,16 +57,16 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             {
                 if (e.PropertyName.Equals("MaxSpeed"))
                 {
-                    ResbuildSpeedSigns();
+                    RebuildSpeedSigns();
                 }
                 if (e.PropertyName.Equals("MinSpeed"))
                 {
-                    ResbuildSpeedSigns();
+                    RebuildSpeedSigns();
                 }
             }, true, false);
         }
 
-        void ResbuildSpeedSigns()
+        void RebuildSpeedSigns()
         {
             RemoveDecals();
             int converted = (int)Math.Round(RobotStudio.API.Internal.QuantityEx.Velocity.ActiveMeasuringUnit.ConvertFromSI(sts.MaxSpeed));
