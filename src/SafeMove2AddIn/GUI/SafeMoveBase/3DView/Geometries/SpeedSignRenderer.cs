@@ -12,17 +12,17 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             public System.Drawing.Color borderColor;
             public System.Drawing.Brush interiorBrush;
             public System.Drawing.Brush textBrush;
-            public double penWidthRation;
+            public double penWidthRatio;
         }
 
         static List<SignConfig> signConfigs = new List<SignConfig>()
         {
-            new SignConfig() { borderColor = NCSColors.SafetyRed, interiorBrush = new System.Drawing.SolidBrush(NCSColors.White), textBrush = new System.Drawing.SolidBrush(NCSColors.Black), penWidthRation = 0.100 },
-            new SignConfig() { borderColor = NCSColors.SafetyBlue, interiorBrush = new System.Drawing.SolidBrush(NCSColors.SafetyBlue), textBrush = new System.Drawing.SolidBrush(NCSColors.White), penWidthRation = 0.0 }
+            new SignConfig() { borderColor = NCSColors.SafetyRed, interiorBrush = new System.Drawing.SolidBrush(NCSColors.White), textBrush = new System.Drawing.SolidBrush(NCSColors.Black), penWidthRatio = 0.100 },
+            new SignConfig() { borderColor = NCSColors.SafetyBlue, interiorBrush = new System.Drawing.SolidBrush(NCSColors.SafetyBlue), textBrush = new System.Drawing.SolidBrush(NCSColors.White), penWidthRatio = 0.0 }
         };
 
         static readonly double innerCircleBufferRatio = 0.025;
-        static readonly double whiteBorderRation = 0.02;
+        static readonly double whiteBorderRatio = 0.02;
 
         public static System.Drawing.Bitmap RenderSpeedSign(int speed, SignType signType, int size)
         {
@@ -34,7 +34,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             {
                 g.FillRectangle(System.Drawing.Brushes.Transparent, 0, 0, size, size);
 
-                int whiteBorderWidth = (int)Math.Max(2, whiteBorderRation * size) + 4;
+                int whiteBorderWidth = (int)Math.Max(2, whiteBorderRatio * size) + 4;
                 int whiteBuffer2 = whiteBorderWidth / 2;
                 using (var whitePen = new System.Drawing.Pen(NCSColors.White, whiteBorderWidth))
                     g.DrawEllipse(whitePen, whiteBuffer2 + 1, whiteBuffer2 + 1, size - (whiteBorderWidth + 2), size - (whiteBorderWidth + 2));
@@ -46,7 +46,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 
                 g.FillEllipse(config.interiorBrush, totalOuterBuffer, totalOuterBuffer, size - 2 * totalOuterBuffer, size - 2 * totalOuterBuffer);
 
-                var borderPen = new System.Drawing.Pen(config.borderColor, (int)(size * config.penWidthRation));
+                var borderPen = new System.Drawing.Pen(config.borderColor, (int)(size * config.penWidthRatio));
                 var halfWidth = (int)(borderPen.Width / 2.0f);
                 g.DrawEllipse(borderPen, totalOuterBuffer + halfWidth, totalOuterBuffer + halfWidth, size - 2 * totalOuterBuffer - borderPen.Width, size - 2 * totalOuterBuffer - borderPen.Width);
                 borderPen.Dispose();
