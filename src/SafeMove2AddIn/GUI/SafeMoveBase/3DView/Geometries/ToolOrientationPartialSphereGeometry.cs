@@ -64,18 +64,18 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             Matrix4 baseTransform = Mechanism.Task.Frame;
             Vector3 directionVec = directionVectorInTaskFrame;
             directionVec.Normalize();
-            Vector3 defaultDirecion = new Vector3(0, 0, 1);
+            Vector3 defaultDirection = new Vector3(0, 0, 1);
             Matrix4 r = Matrix4.Identity;
-            if (!directionVec.AlmostEquals(defaultDirecion))
+            if (!directionVec.AlmostEquals(defaultDirection))
             {
-                if (Math.Abs(Math.Abs(directionVec.Dot(defaultDirecion)) - 1.0) <= 1e-10)
+                if (Math.Abs(Math.Abs(directionVec.Dot(defaultDirection)) - 1.0) <= 1e-10)
                 {
                     r = new Matrix4(new Vector3(1, 0, 0), Math.PI);
                 }
                 else
                 {
-                    double rotationAngle = Math.Acos(directionVec.Dot(defaultDirecion));
-                    Vector3 rotationAxis = defaultDirecion.Cross(directionVec);
+                    double rotationAngle = Math.Acos(directionVec.Dot(defaultDirection));
+                    Vector3 rotationAxis = defaultDirection.Cross(directionVec);
                     rotationAxis.Normalize();
                     r.Rotate(rotationAxis, rotationAngle);
                 }
