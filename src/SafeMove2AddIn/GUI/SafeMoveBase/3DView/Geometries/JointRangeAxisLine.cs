@@ -71,9 +71,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         {
             if (graphic != null)
             {
-                Matrix4 tmp = graphic.Matrix;
-                tmp.Translation = translation;
-                graphic.Matrix = tmp;
+                Matrix4 matrix = graphic.Matrix;
+                matrix.Translation = translation;
+                graphic.Matrix = matrix;
             }
         }
     }

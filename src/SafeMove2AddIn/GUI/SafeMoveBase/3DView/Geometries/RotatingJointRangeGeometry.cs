@@ -160,9 +160,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                 T2.InvertRigid();
                 Vector3 relz = T2.MultiplyPoint(pzjhs);
 
-                Matrix4 tmp1 = (graphic.Matrix);
-                tmp1.Translation = relz;
-                graphic.Matrix = tmp1;
+                Matrix4 matrix = (graphic.Matrix);
+                matrix.Translation = relz;
+                graphic.Matrix = matrix;
 
                 xAxisLine.Translation = (zjhs);
             }

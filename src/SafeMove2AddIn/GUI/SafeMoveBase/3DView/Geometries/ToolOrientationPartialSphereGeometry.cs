@@ -104,9 +104,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
             }
 
             Vector3 translation = Mechanism.Task.ActiveTool.Frame.GlobalMatrix.Translation;
-            Matrix4 tmp = (baseMatrix);
-            tmp.Translation = translation;
-            cone.Matrix = tmp;
+            Matrix4 matrix = (baseMatrix);
+            matrix.Translation = translation;
+            cone.Matrix = matrix;
         }
     }
 }
