@@ -46,13 +46,13 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                     Vector3 positionOne = new Vector3(0, 0, Math.Sin(firstXZAngle) * radius);
                     Vector3 positionTwo = new Vector3(0, 0, Math.Sin(secondXZAngle) * radius);
 
-                    double cosXZsinXZ = Math.Cos(firstXZAngle);
-                    double cosXZconZ = Math.Cos(secondXZAngle);
+                    double cosFirstXZAngle = Math.Cos(firstXZAngle);
+                    double cosSecondXZAngle = Math.Cos(secondXZAngle);
 
-                    var point1 = positionOne + xyPointA * cosXZsinXZ;
-                    var point2 = positionOne + xyPointB * cosXZsinXZ;
-                    var point3 = positionTwo + xyPointA * cosXZconZ;
-                    var point4 = positionTwo + xyPointB * cosXZconZ;
+                    var point1 = positionOne + xyPointA * cosFirstXZAngle;
+                    var point2 = positionOne + xyPointB * cosFirstXZAngle;
+                    var point3 = positionTwo + xyPointA * cosSecondXZAngle;
+                    var point4 = positionTwo + xyPointB * cosSecondXZAngle;
 
                     //If the slice passes over the top or the bottom pole
                     if ((firstXZAngle < Math.PI / 2.0 && secondXZAngle > Math.PI / 2.0) || (firstXZAngle < Math.PI * 1.5 && secondXZAngle > Math.PI * 1.5))
