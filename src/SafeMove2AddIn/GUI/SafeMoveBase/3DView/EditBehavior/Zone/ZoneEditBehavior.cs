@@ -38,17 +38,17 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
 
         protected override void DrawMoveNodes()
         {
-            ZoneMoveNode moveX = new ZoneMoveNode(viewModel, System.Drawing.Color.Blue,
+            ZoneMoveNode moveZ = new ZoneMoveNode(viewModel, System.Drawing.Color.Blue,
                                                   System.Drawing.Color.Blue, new Vector3(0, 0, 1));
+            editNodes.Add(moveZ);
+
+            ZoneMoveNode moveX = new ZoneMoveNode(viewModel, System.Drawing.Color.Red,
+                                                  System.Drawing.Color.Red, new Vector3(1, 0, 0));
             editNodes.Add(moveX);
 
-            ZoneMoveNode moveY = new ZoneMoveNode(viewModel, System.Drawing.Color.Red,
-                                                  System.Drawing.Color.Red, new Vector3(1, 0, 0));
-            editNodes.Add(moveY);
-
-            ZoneMoveNode moveZ = new ZoneMoveNode(viewModel, System.Drawing.Color.Green,
+            ZoneMoveNode moveY = new ZoneMoveNode(viewModel, System.Drawing.Color.Green,
                                                   System.Drawing.Color.Green, new Vector3(0, 1, 0));
-            editNodes.Add(moveZ);
+            editNodes.Add(moveY);
         }
 
         protected override void DrawResizeNodes()
