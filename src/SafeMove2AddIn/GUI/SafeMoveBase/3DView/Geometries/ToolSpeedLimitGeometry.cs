@@ -21,7 +21,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         Decal minSpeedDecal;
 
         public ToolSpeedLimitGeometry(ToolSpeedLimitViewModel sts, int width = 3) : 
-                        base(sts.MechanicalUnitGroup, ((ZoneSpatialConstraint)(object)sts.SpatialConstraint).Zone, sts)
+                        base(sts.MechanicalUnitGroup, ((ZoneSpatialConstraint)sts.SpatialConstraint).Zone, sts)
         {
             this.sts = sts;
             this.width = width;
