@@ -34,7 +34,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._3DView
         }
 
         private List<Color> colorSchema = new uint[] { 518430464u, 508998889u, 2858872u, 15787074u, 29362u, 13983232u, 13400487u, 0u }
-            .Select(c => Color.FromArgb((int)DefaultColors.defaultAlpha, (byte)(c >> 16), (byte)((c & 0xff00) >> 8), (byte)(c & 0xff)))
+            .Select(c => Color.FromArgb(DefaultColors.defaultAlpha, (byte)(c >> 16), (byte)((c & 0xff00) >> 8), (byte)(c & 0xff)))
             .ToList();
 
         protected override void MechanicalUnitGroups_Removed(IEnumerable<SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel> items)
