@@ -72,7 +72,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         protected override MonitoredStandstillViewModel CreateViewModel(
             MonitoredStandstillsViewModel targetCollection, ILimitedCollection<MonitoredStandstillViewModel> collection, object dataModel)
         {
-            if (!((SafeFunctionSet<MonitoredStandstillViewModel>)targetCollection.MonitoredStandstills).TryGetAvailableId(out var id))
+            if (!targetCollection.MonitoredStandstills.TryGetAvailableId(out var id))
                 return null;
 
             if (dataModel is MLowspeedSet model)
@@ -99,7 +99,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
         protected override object GetDataModel(MonitoredStandstillViewModel child)
         {
-            return ((MonitoredStandstillViewModel)child).GetDataModel();
+            return child.GetDataModel();
         }
     }
 
@@ -125,7 +125,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         protected override SupervisedStandstillViewModel CreateViewModel(
             SupervisedStandstillsViewModel targetCollection, ILimitedCollection<SupervisedStandstillViewModel> collection, object dataModel)
         {
-            if (!((SafeFunctionSet<SupervisedStandstillViewModel>)targetCollection.SupervisedStandstills).TryGetAvailableId(out var id))
+            if (!targetCollection.SupervisedStandstills.TryGetAvailableId(out var id))
                 return null;
 
             if (dataModel is StandstillSet model)
@@ -152,7 +152,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
         protected override object GetDataModel(SupervisedStandstillViewModel child)
         {
-            return ((SupervisedStandstillViewModel)child).GetDataModel();
+            return child.GetDataModel();
         }
     }
 }

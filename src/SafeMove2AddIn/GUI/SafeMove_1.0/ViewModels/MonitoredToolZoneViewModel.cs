@@ -48,7 +48,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
         protected MonitoredToolZoneViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, int id, double top, double bottom, IEnumerable<Vector> points,
                                              double maxSpeed, double? minSpeed, bool isMinSpeedVisible, bool allowInside, SafeMoveConfigurations.Versions._1.MRange[] zoneAxisRange,  SafeMoveConfigurations.Versions._1.MToolOrient toolOrientation)
-            : base(((MechanicalUnitGroupViewModel)mechanicalUnitGroup).MonitoredToolZones, mechanicalUnitGroup, id, top, bottom, points)
+            : base(mechanicalUnitGroup.MonitoredToolZones, mechanicalUnitGroup, id, top, bottom, points)
         {
             if (imageNormal == null)
             {
@@ -239,7 +239,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         }
 
         public SupervisedStandstillViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, int id)
-            : base(((MechanicalUnitGroupViewModel)mechanicalUnitGroup).SupervisedStandstills, mechanicalUnitGroup, id)
+            : base(mechanicalUnitGroup.SupervisedStandstills, mechanicalUnitGroup, id)
         {
             UpdateText();
             ActivationFunction = new ActivationSignalConnectionViewModel(this, mechanicalUnitGroup, new SafetyFunctionInfo(SafetyFunctionType.SST, id, base.Text), true);
@@ -372,11 +372,11 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         }
 
         public SupervisedAxesRangeViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, int id, bool allowInside = true)
-            : base(((MechanicalUnitGroupViewModel)mechanicalUnitGroup).SupervisedAxesRanges, mechanicalUnitGroup, id, allowInside)
+            : base(mechanicalUnitGroup.SupervisedAxesRanges, mechanicalUnitGroup, id, allowInside)
         {
             UpdateText();
             base.Image = ImageHelper.LoadWPFImage("SafeAxisRange_16.png");
-            ActivationFunction = new ActivationSignalConnectionViewModel(this, (MechanicalUnitGroupViewModel) mechanicalUnitGroup, new SafetyFunctionInfo(SafetyFunctionType.SAR, id, base.Text), true);
+            ActivationFunction = new ActivationSignalConnectionViewModel(this, mechanicalUnitGroup, new SafetyFunctionInfo(SafetyFunctionType.SAR, id, base.Text), true);
         }
 
         public SupervisedAxesRangeViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup, int id, SafeMoveConfigurations.Versions._1.ToolZoneValueSet axesRange)

@@ -45,7 +45,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             {
                 foreach (StandstillSet StandstillSet in standstill.StandstillSet)
                 {
-                    SupervisedStandstills.Add(new SupervisedStandstillViewModel((MechanicalUnitGroupViewModel)(object)this.MechanicalUnitGroup, StandstillSet));
+                    SupervisedStandstills.Add(new SupervisedStandstillViewModel((MechanicalUnitGroupViewModel)this.MechanicalUnitGroup, StandstillSet));
                 }
             }
         }
