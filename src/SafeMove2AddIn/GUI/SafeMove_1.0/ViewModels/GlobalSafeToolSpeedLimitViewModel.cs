@@ -51,7 +51,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
             using(new SuspendUndoRedoGuard(this))
             {
-                SetDefualtValues();
+                SetDefaultValues();
             }
         }
 
@@ -59,7 +59,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         {
             if(speed_Supervision == null || speed_Supervision.Flange_Supervision == null)
             {
-                this.SetDefualtValues();
+                this.SetDefaultValues();
                 return;
             }
 
@@ -72,7 +72,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             }
         }
 
-        private void SetDefualtValues()
+        private void SetDefaultValues()
         {
             MaxSpeed = 0.25;
             ViolationFunction = new StopViolationViewModel(this, StopModeType.Protective);

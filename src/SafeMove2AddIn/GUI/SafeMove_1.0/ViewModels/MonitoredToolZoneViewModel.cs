@@ -170,7 +170,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             this.Tag = this;
             AxesRanges = new UndoableSafeFunctionSet<SupervisedAxesRangeViewModel>(this, mechanicalUnitGroup.NumberingSystem.AxesRangeNumbering.Count,
                                                                                    mechanicalUnitGroup.NumberingSystem.AxesRangeNumbering.Offset, true);
-            SetDefualtValues();
+            SetDefaultValues();
 
             InitializeConfigurationCategory(mechanicalUnitGroup, AxesRanges);
         }
@@ -183,7 +183,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         {
             if (jointRangeSupervision == null)
             {
-                SetDefualtValues();
+                SetDefaultValues();
                 return;
             }
 
@@ -200,7 +200,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             }
         }
 
-        private void SetDefualtValues()
+        private void SetDefaultValues()
         {
             ViolationFunction = new StopViolationViewModel(this, SafeMoveConfigurations.Versions._1.StopModeType.Protective_stop);
 
