@@ -41,7 +41,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public GlobalSafeToolSpeedLimitViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup)
             : base(mechanicalUnitGroup, mechanicalUnitGroup)
         {
-            Header = Headers.SupervisiongHeader;
+            Header = Headers.SupervisionHeader;
             Text = TranslatableStrings.Instance.CAPTION_Ribbon_GlobalToolSpeedSupervision;
             Tag = this;
             Image = ImageHelper.LoadWPFImage("ToolSpeed_16.png");

@@ -6,12 +6,12 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
     static class Headers
     {
         public static WpfTreeHeader MonitoringHeader { get; private set; }
-        public static WpfTreeHeader SupervisiongHeader { get; private set; }
+        public static WpfTreeHeader SupervisionHeader { get; private set; }
 
         static Headers()
         {
             MonitoringHeader = new WpfTreeHeader(TranslatableStrings.Instance.CAPTION_Ribbon_Monitoring, 0, null);
-            SupervisiongHeader = new WpfTreeHeader(TranslatableStrings.Instance.CAPTION_Ribbon_Supervision, 0, null);
+            SupervisionHeader = new WpfTreeHeader(TranslatableStrings.Instance.CAPTION_Ribbon_Supervision, 0, null);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public SupervisedAxesRangesViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup)
             : base(mechanicalUnitGroup)
         {
-            this.Header = Headers.SupervisiongHeader;
+            this.Header = Headers.SupervisionHeader;
             Text = (TranslatableStrings.Instance.CAPTION_Ribbon_SafeAxesRanges);
             this.Image = ImageHelper.LoadWPFImage("SafeAxisRange_16.png");
             this.Tag = this;
@@ -297,7 +297,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public SupervisedToolZonesViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup)
             : base(mechanicalUnitGroup)
         {
-            this.Header = Headers.SupervisiongHeader;
+            this.Header = Headers.SupervisionHeader;
             Text = (TranslatableStrings.Instance.CAPTION_TreeNode_SafeToolZones);
             this.Image = ImageHelper.LoadWPFImage("SafeToolZone_16.png");
             this.Tag = this;

@@ -172,7 +172,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public GlobalSafeAxesSpeedViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup)
             : base(mechanicalUnitGroup, mechanicalUnitGroup, 0, true, true)
         {
-            Header = Headers.SupervisiongHeader;
+            Header = Headers.SupervisionHeader;
             Text = TranslatableStrings.Instance.CAPTION_Ribbon_GlobalSafeAxesSpeed;
             Tag = this;
             Image = Images.ImageHelper.LoadWPFImage("AxisSpeed_16.png");

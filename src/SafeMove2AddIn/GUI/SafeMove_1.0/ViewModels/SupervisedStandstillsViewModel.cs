@@ -26,7 +26,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public SupervisedStandstillsViewModel(MechanicalUnitGroupViewModel mechanicalUnitGroup)
             : base(mechanicalUnitGroup)
         {
-            Header = Headers.SupervisiongHeader;
+            Header = Headers.SupervisionHeader;
             Text = TranslatableStrings.Instance.CAPTION_TreeNode_SafeStandstill;
             Image = ImageHelper.LoadWPFImage("Standstill.png");
             Tag = this;
