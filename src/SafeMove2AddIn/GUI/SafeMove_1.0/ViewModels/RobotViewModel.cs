@@ -77,11 +77,11 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
                 this.warnings.ValidateParamter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitLowerBound_Format, jointLimitCFG.JointId),
-                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.LowerBound, roundOfToFloat: false),
+                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.LowerBound, roundOffToFloat: false),
                     jointLimitDataModel.Lower_Bound);
                 this.warnings.ValidateParamter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitUpperBound_Format, jointLimitCFG.JointId),
-                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.UpperBound, roundOfToFloat: false),
+                    SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.UpperBound, roundOffToFloat: false),
                     jointLimitDataModel.Upper_Bound);
             }
         }

@@ -19,12 +19,12 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return UnitConverter.ConvertMilliMeterToMeter(value);
         }
 
-        public static double ConvertSIJointValueToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value, bool roundOfToFloat = true)
+        public static double ConvertSIJointValueToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double value, bool roundOffToFloat = true)
         {
             if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
             {
                 double retVal = UnitConverter.ConvertRadiansToDegrees(value);
-                if (roundOfToFloat)
+                if (roundOffToFloat)
                 {
                     retVal = RoundToFloat(retVal);
                 }
@@ -57,12 +57,12 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
             return ConvertSafeMoveSpeedToSI(speed);
         }
 
-        internal static double ConvertSIJointSpeedToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed , bool roundOfToFloat=true)
+        internal static double ConvertSIJointSpeedToSafeMove(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed , bool roundOffToFloat=true)
         {
             if (mechanicalUnitGroup.GetMechanism(jointId).IsRotatingJoint(jointId))
             {
                 double retVal = UnitConverter.ConvertRadiansToDegrees(speed);
-                if (roundOfToFloat)
+                if (roundOffToFloat)
                 {
                     return RoundToFloat(retVal);
                 }
