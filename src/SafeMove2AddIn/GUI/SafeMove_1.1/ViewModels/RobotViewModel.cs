@@ -23,7 +23,7 @@ using SafeMoveConfigurations.Versions._1;
         /// <param name="mechanicalUnitName">The mechnanial unit name of the robot (as provided by the robot controller).</param>
         /// <param name="connection">The connection to the robot controller.</param>
         /// <returns>A new <see cref="RobotViewModel"/>.</returns>
-        internal static new async Task<SafeMoveBase.ViewModels.RobotViewModel>
+        internal static async Task<SafeMoveBase.ViewModels.RobotViewModel>
                                 CreateEmptyRobot(RobControllerConnection connection, MechanicalUnitGroupViewModel mechanicalUnitGroupViewModel, string name, string mechanicalUnitName)
         {
             var robot = new RobotViewModel(mechanicalUnitGroupViewModel, name, mechanicalUnitName);
