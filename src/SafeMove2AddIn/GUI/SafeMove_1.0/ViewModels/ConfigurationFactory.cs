@@ -29,14 +29,12 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public virtual SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.ToolViewModel EncapsulateTool(int id, Mechanism toolMechanism,
             Matrix4 offset, ToolDataViewModel toolData)
         {
-            ToolViewModel viewTool = new ToolViewModel(mechanicalUnitGroup, id, toolData.TCPMatrix.Quaternion, toolData.TCPMatrix.Translation);
-            return viewTool;
+            return new ToolViewModel(mechanicalUnitGroup, id, toolData.TCPMatrix.Quaternion, toolData.TCPMatrix.Translation);
         }
 
         public virtual object GetDataModel(SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.ToolViewModel tool)
         {
-            ToolViewModel tool1 = (ToolViewModel)tool;
-            return tool1.GetDataModel();
+            return ((ToolViewModel)tool).GetDataModel();
         }
 
 

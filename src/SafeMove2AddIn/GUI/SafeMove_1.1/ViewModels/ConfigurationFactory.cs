@@ -67,8 +67,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._1.ViewModels
 
         public override object GetDataModel(SafeMoveBase.ViewModels.ToolViewModel tool)
         {
-            var t = (SafeMove_1._1.ViewModels.ToolViewModel)tool;
-            return t.GetDataModel();
+            return ((SafeMove_1._1.ViewModels.ToolViewModel)tool).GetDataModel();
         }
 
         public override SafeMove_1._0.ViewModels.ToolViewModel CreateTool(int id, Flange_Super_Pose dataModel)
