@@ -73,7 +73,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
 
         internal static double? ConvertSafeMoveSpeedToSI(double? minSpeed)
         {
-            if (minSpeed.HasValue && minSpeed.HasValue)
+            if (minSpeed.HasValue)
             {
                 return ConvertSafeMoveSpeedToSI(minSpeed.Value);
             }
