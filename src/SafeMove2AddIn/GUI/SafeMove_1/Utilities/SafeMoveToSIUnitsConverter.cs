@@ -35,12 +35,12 @@ namespace SafeMove2AddIn.GUI.SafeMove_1.Utilities
 
         internal static double ConvertSISpeedToSafeMove(this double speed)
         {
-            return speed * 1000.0;
+            return speed * UnitConverter.MM_PER_METER;
         }
 
         internal static double ConvertSafeMoveSpeedToSI(this double speed)
         {
-            return speed / 1000.0;
+            return speed / UnitConverter.MM_PER_METER;
         }
 
         internal static double ConvertSafeMoveJointSpeedToSI(this SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double speed)
