@@ -8,8 +8,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 {
     class JointRangeViewModel : SafeMoveBase.ViewModels.JointRangeViewModel
     {
-        public JointRangeViewModel(IUndoableObject undoRedoParent, SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double lowerLimit, double upperlimit, bool allowInside, bool isEnabled = false)
-            :base(undoRedoParent, mechanicalUnitGroup, jointId, lowerLimit, upperlimit, allowInside, isEnabled)
+        public JointRangeViewModel(IUndoableObject undoRedoParent, SafeMoveBase.ViewModels.MechanicalUnitGroupViewModel mechanicalUnitGroup, int jointId, double lowerLimit, double upperLimit, bool allowInside, bool isEnabled = false)
+            :base(undoRedoParent, mechanicalUnitGroup, jointId, lowerLimit, upperLimit, allowInside, isEnabled)
         {
         }
 
