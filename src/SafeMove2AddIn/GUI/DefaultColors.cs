@@ -55,7 +55,7 @@ namespace SafeMove2AddIn.GUI
         /// <summary>
         /// The safe toll zone
         /// </summary>
-        public static readonly Color SafeTollZone = NCSColors.Black;
+        public static readonly Color SafeToolZone = NCSColors.Black;
 
         /// <summary>
         /// The safe tool zone selected
@@ -86,12 +86,12 @@ namespace SafeMove2AddIn.GUI
         /// <summary>
         /// Colour of arrow displaying the X axix.
         /// </summary>
-        public static readonly Color ToolOrientatioXArrow = NCSColors.SafetyRed;
+        public static readonly Color ToolOrientationXArrow = NCSColors.SafetyRed;
 
         /// <summary>
         /// Colour of arrow displaying the Z axix.
         /// </summary>
-        public static readonly Color ToolOrientatioZArrow = NCSColors.SafetyBlue;
+        public static readonly Color ToolOrientationZArrow = NCSColors.SafetyBlue;
 
         /// <summary>
         /// The X coord brush

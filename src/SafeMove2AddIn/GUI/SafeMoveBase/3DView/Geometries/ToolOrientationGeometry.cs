@@ -21,7 +21,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
 
         public ToolOrientationGeometry(ToolOrientationViewModel toolOrientationViewModel)
             : this(toolOrientationViewModel, DefaultColors.ToolOrientationXCone, DefaultColors.ToolOrientationZCone,
-                   DefaultColors.ToolOrientatioXArrow, DefaultColors.ToolOrientatioZArrow)
+                   DefaultColors.ToolOrientationXArrow, DefaultColors.ToolOrientationZArrow)
         {
 
         }

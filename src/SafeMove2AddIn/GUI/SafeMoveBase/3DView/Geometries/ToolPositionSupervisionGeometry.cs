@@ -24,7 +24,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
         SafeToolZoneViewModel tps;
         int width;
 
-        public ToolPositionSupervisionGeometry(SafeToolZoneViewModel tps) : this(tps, DefaultColors.SafeTollZone, DefaultColors.SafeToolZoneSelected, 5)
+        public ToolPositionSupervisionGeometry(SafeToolZoneViewModel tps) : this(tps, DefaultColors.SafeToolZone, DefaultColors.SafeToolZoneSelected, 5)
         {
         }
 
