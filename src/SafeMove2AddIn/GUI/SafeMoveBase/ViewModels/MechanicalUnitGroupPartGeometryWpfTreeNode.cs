@@ -50,7 +50,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
                 {
                     isGeometryVisible = value;
 
-                    GeomatryVisibleChangedInternal();
+                    GeometryVisibleChangedInternal();
 
                     GeometryVisibilityChanged(this, EventArgs.Empty);
                     OnPropertyChanged("IsGeometryVisible");
@@ -120,7 +120,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
         /// <summary>
         /// Performs any tree refreshing or updating after the GetGeometryVisibility has been changed
         /// </summary>
-        protected virtual void GeomatryVisibleChangedInternal()
+        protected virtual void GeometryVisibleChangedInternal()
         {
 
         }

@@ -46,9 +46,9 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
       AxesRange.Dispose();
     }
 
-    protected override void GeomatryVisibleChangedInternal()
+    protected override void GeometryVisibleChangedInternal()
     {
-      base.GeomatryVisibleChangedInternal();
+      base.GeometryVisibleChangedInternal();
 
       if (ToolOrientation != null)
         ToolOrientation.IsGeometryVisible = IsGeometryVisible;
