@@ -101,7 +101,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
             this.IsSupervised = true;
 
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_NumberOfAxes, this.NoOfAxes, single.NoOfAxis);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_NumberOfAxes, this.NoOfAxes, single.NoOfAxis);
 
             var baseframe = ABB.Robotics.Math.Matrix4.Identity;
             if (single.Single_Baseframe != null)
@@ -118,8 +118,8 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                         single.Single_Baseframe.Orient_U3));
             }
 
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_Baseframe, BaseFrame.Matrix4, baseframe);
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_ExternalAxisType, this.GetTypeString(), single.Type);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_Baseframe, BaseFrame.Matrix4, baseframe);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_ExternalAxisType, this.GetTypeString(), single.Type);
 
             foreach (SafeMoveConfigurations.Versions._1.Joint joint in single.Joint)
             {

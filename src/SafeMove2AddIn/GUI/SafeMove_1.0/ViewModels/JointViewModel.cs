@@ -34,7 +34,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             base.PostReadCFGValues();
 
             string warning = null;
-            if (warnings.HasParamterMessage(TranslatableStrings.Instance.Text_CFGParameter_TransmissionStartSpeedOffset))
+            if (warnings.HasParameterMessage(TranslatableStrings.Instance.Text_CFGParameter_TransmissionStartSpeedOffset))
             {
                 warning = warnings[TranslatableStrings.Instance.Text_CFGParameter_TransmissionStartSpeedOffset];
             }
@@ -57,7 +57,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
 
             using (new SuspendUndoRedoGuard(this))
             {
-                warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_MotorCommOffset, commOffset, joint.Comm_Offset);
+                warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_MotorCommOffset, commOffset, joint.Comm_Offset);
                 
                 ServoLag = joint.Servo_Lag;
                 ServoDelay = joint.Servo_Delay;
@@ -73,7 +73,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                 {
                     var offset = SafeMoveToSIUnitsConverter.ConvertSafeMoveJointSpeedToSI(MechanicalUnitGroup, JointId, joint.Transmission.StartSpdOffset);
 
-                    warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_TransmissionGearRatio, Transmission.Transm_Joint, joint.Transmission.Transm_Joint);
+                    warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_TransmissionGearRatio, Transmission.Transm_Joint, joint.Transmission.Transm_Joint);
 
                     Transmission.SBRDeactivate = joint.Transmission.SBRDeactivate;
                     Transmission.DecelerationRate = joint.Transmission.Decel;
@@ -85,11 +85,11 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             // Measurement_Channel
             if (joint.Measurement_Channel != null)
             {
-                warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelBoardPosition, MeasurementChannel.BoardPosition, joint.Measurement_Channel.Board_Position);
+                warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelBoardPosition, MeasurementChannel.BoardPosition, joint.Measurement_Channel.Board_Position);
 
-                warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelLink, MeasurementChannel.Link, joint.Measurement_Channel.Measurement_Link);
+                warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelLink, MeasurementChannel.Link, joint.Measurement_Channel.Measurement_Link);
 
-                warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelNode, MeasurementChannel.Node, joint.Measurement_Channel.Measurement_Node);
+                warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_MeasurementChannelNode, MeasurementChannel.Node, joint.Measurement_Channel.Measurement_Node);
             }
         }
 

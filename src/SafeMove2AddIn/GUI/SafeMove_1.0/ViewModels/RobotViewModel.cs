@@ -44,9 +44,9 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
         public virtual void LoadConfig(Robot robot)
         {
             StartSpeedOffset = SafeMoveToSIUnitsConverter.ConvertSafeMoveSpeedToSI(robot.StartSpdOffset);
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberHighPart, RobotSerialNumberHighPart, robot.Robot_Serial_Number.Robot_Serial_Number_High_Part);
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberLowPart, RobotSerialNumberLowPart, robot.Robot_Serial_Number.Robot_Serial_Number_Low_Part);
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_NumberOfAxes, this.NumberOfAxes, robot.NoOfAxis);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberHighPart, RobotSerialNumberHighPart, robot.Robot_Serial_Number.Robot_Serial_Number_High_Part);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_RobotSerialNumberLowPart, RobotSerialNumberLowPart, robot.Robot_Serial_Number.Robot_Serial_Number_Low_Part);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_NumberOfAxes, this.NumberOfAxes, robot.NoOfAxis);
 
             if (string.IsNullOrEmpty(this.MovedBy))
             {
@@ -61,7 +61,7 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
             }
 
             var baseframe = this.ConvertBaseFrameToSI(robot.Robot_Baseframe);
-            this.warnings.ValidateParamter(TranslatableStrings.Instance.Text_CFGParameter_Baseframe, BaseFrame.Matrix4, baseframe);
+            this.warnings.ValidateParameter(TranslatableStrings.Instance.Text_CFGParameter_Baseframe, BaseFrame.Matrix4, baseframe);
 
             foreach (JointLimitViewModel jointLimitCFG in this.JointLimits)
             {
@@ -75,11 +75,11 @@ namespace SafeMove2AddIn.GUI.SafeMove_1._0.ViewModels
                     continue;
                 }
 
-                this.warnings.ValidateParamter(
+                this.warnings.ValidateParameter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitLowerBound_Format, jointLimitCFG.JointId),
                     SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.LowerBound, roundOffToFloat: false),
                     jointLimitDataModel.Lower_Bound);
-                this.warnings.ValidateParamter(
+                this.warnings.ValidateParameter(
                     string.Format(TranslatableStrings.Instance.Text_CFGParameter_JointLimitUpperBound_Format, jointLimitCFG.JointId),
                     SafeMoveToSIUnitsConverter.ConvertSIJointValueToSafeMove(this.MechanicalUnitGroup, jointLimitCFG.JointId, jointLimitCFG.UpperBound, roundOffToFloat: false),
                     jointLimitDataModel.Upper_Bound);

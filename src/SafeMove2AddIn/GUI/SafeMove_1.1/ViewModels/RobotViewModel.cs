@@ -76,7 +76,7 @@ using SafeMoveConfigurations.Versions._1;
                     UnitConverter.ConvertMilliMeterToMeter(robot.Robot_ElbowOffset.Pos_X),
                     UnitConverter.ConvertMilliMeterToMeter(robot.Robot_ElbowOffset.Pos_Y),
                     UnitConverter.ConvertMilliMeterToMeter(robot.Robot_ElbowOffset.Pos_Z));
-                warnings.ValidateParamter(
+                warnings.ValidateParameter(
                     TranslatableStrings.Instance.Text_CFGParameter_ElbowOffset,
                     ElbowOffset.Position.Vector3, value, null);
                 ElbowOffset.Position.Vector3 = value;

@@ -67,31 +67,31 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
             return missingValue;
         }
 
-        public void ValidateParamter(string parameterName, string correctValue, string currentValue, string messageFormat = null)
+        public void ValidateParameter(string parameterName, string correctValue, string currentValue, string messageFormat = null)
         {
             if (!correctValue.Equals(currentValue, StringComparison.InvariantCultureIgnoreCase))
                 AddMessage(parameterName, correctValue, currentValue, messageFormat);
         }
 
-        public void ValidateParamter(string parameterName, double correctValue, double currentValue, string messageFormat = null)
+        public void ValidateParameter(string parameterName, double correctValue, double currentValue, string messageFormat = null)
         {
             if (!AlmostEquals(correctValue, currentValue))
                 AddMessage(parameterName, correctValue, currentValue, messageFormat);
         }
 
-        public void ValidateParamter(string parameterName, Vector3 correctValue, Vector3 currentValue, string messageFormat = null)
+        public void ValidateParameter(string parameterName, Vector3 correctValue, Vector3 currentValue, string messageFormat = null)
         {
             if (!AlmostEquals(correctValue, currentValue))
                 AddMessage(parameterName, correctValue, currentValue, messageFormat);
         }
 
-        public void ValidateParamter(string parameterName, Matrix4 correctValue, Matrix4 currentValue, string messageFormat = null)
+        public void ValidateParameter(string parameterName, Matrix4 correctValue, Matrix4 currentValue, string messageFormat = null)
         {
             if (!correctValue.AlmostEquals(currentValue, MachineEPS))
                 AddMessage(parameterName, correctValue, currentValue, messageFormat);
         }
 
-        public void ValidateParamter<T>(string parameterName, T correctValue, T currentValue, string messageFormat = null)
+        public void ValidateParameter<T>(string parameterName, T correctValue, T currentValue, string messageFormat = null)
         {
             if (!correctValue.Equals(currentValue))
                 AddMessage(parameterName, correctValue, currentValue, messageFormat);
@@ -124,7 +124,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
             return res;
         }
 
-        public bool HasParamterMessage(string parameterName)
+        public bool HasParameterMessage(string parameterName)
         {
             return messages.ContainsKey(parameterName);
         }
