@@ -19,13 +19,13 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
       AddLabel(ribbonGroup);
       AddRobotSelection(ribbonGroup);
       RegisterEventHandlers();
-      UpdateMechanicanUnitGroups();
+      UpdateMechanicalUnitGroups();
     }
 
     private void RegisterEventHandlers()
     {
-      MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.MechanicalUnitGroups.Added += (o,a) => UpdateMechanicanUnitGroups();
-      MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.MechanicalUnitGroups.Removed += (o,a) => UpdateMechanicanUnitGroups();
+      MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.MechanicalUnitGroups.Added += (o,a) => UpdateMechanicalUnitGroups();
+      MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.MechanicalUnitGroups.Removed += (o,a) => UpdateMechanicalUnitGroups();
       MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.SelectedMechanicalUnitGroupChanged += SelectedMechanicalUnitGroupChanged;
     }
 
@@ -47,7 +47,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
     {
       cmbRobot = new CommandBarComboBox("cmbSafeMoveCommonRobot" + ribbonGroup.Id);
       cmbRobot.Width = 150;
-      cmbRobot.DropDown += (o,a) => UpdateMechanicanUnitGroups();
+      cmbRobot.DropDown += (o,a) => UpdateMechanicalUnitGroups();
       cmbRobot.SelectionChanged += cmbRobot_SelectionChanged;
       ribbonGroup.Controls.Add(cmbRobot);
       ribbonGroup.SetControlLayout(cmbRobot, RibbonControlLayout.Small,
@@ -61,7 +61,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.RibbonGroups
           cmbRobot.SelectedItem.Tag as TMechanicalUnitGroup;
     }
 
-    private void UpdateMechanicanUnitGroups()
+    private void UpdateMechanicalUnitGroups()
     {
       var selectedMechanicalUnitGroup = MechanicalUnitGroupSelectionManager<TMechanicalUnitGroup>.Instance.SelectedMechanicalUnitGroup;
 
