@@ -15,7 +15,7 @@ namespace SafeMove2AddIn.GUI.Converters
 		{
 			if (values.Select(v => { return v.GetType(); }).All(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(QuantifiedJointInfo<>)))
 			{
-				return GetType().GetMethod("MergeQuantifiedJontInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				return GetType().GetMethod("MergeQuantifiedJointInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 						.MakeGenericMethod(values.First().GetType().GenericTypeArguments).Invoke(this, new object[] { values });
 			}
 			return null;
@@ -26,7 +26,7 @@ namespace SafeMove2AddIn.GUI.Converters
 			throw new NotImplementedException();
 		}
 
-		private System.Collections.Generic.IEnumerable<T> MergeQuantifiedJontInfo<T>(System.Collections.Generic.IEnumerable<object> quantifiedJointInfo) where T : class, ISafeFunctionSetItem, IJointInfo
+		private System.Collections.Generic.IEnumerable<T> MergeQuantifiedJointInfo<T>(System.Collections.Generic.IEnumerable<object> quantifiedJointInfo) where T : class, ISafeFunctionSetItem, IJointInfo
 		{
 			return quantifiedJointInfo
 				 .Cast<QuantifiedJointInfo<T>>()
