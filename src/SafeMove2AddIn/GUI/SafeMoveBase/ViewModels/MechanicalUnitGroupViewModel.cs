@@ -489,14 +489,14 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
             }
         }
 
-        private async Task<ExternalAxisViewModel> AddExternalAxis(RobControllerConnection connection, string name, string mechanicalUnitName, int jontIdStart)
+        private async Task<ExternalAxisViewModel> AddExternalAxis(RobControllerConnection connection, string name, string mechanicalUnitName, int jointIdStart)
         {
             if (string.IsNullOrEmpty(name))
             {
                 return null;
             }
 
-            ExternalAxisViewModel externalAxisViewModel = await CreateEmptyExternalAxis(connection, name, mechanicalUnitName, jontIdStart);
+            ExternalAxisViewModel externalAxisViewModel = await CreateEmptyExternalAxis(connection, name, mechanicalUnitName, jointIdStart);
             if(externalAxisViewModel != null)
             {
                 externalAxes.Add(externalAxisViewModel);
