@@ -48,9 +48,9 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
             return string.Empty;
         }
 
-        public async Task<T> TryGetAttributeValueWithErrorHandling<T>(RobControllerConnection connection, string cfgDomain, string type, string instanceName, string attrib, T missingValue, string paramterName)
+        public async Task<T> TryGetAttributeValueWithErrorHandling<T>(RobControllerConnection connection, string cfgDomain, string type, string instanceName, string attrib, T missingValue, string parameterName)
         {
-            return await ReadCFGWithErrorHandling(()=> { return connection.Configuration.TryGetAttributeValue<T>(cfgDomain, type, instanceName, attrib, missingValue); }, missingValue, paramterName);
+            return await ReadCFGWithErrorHandling(()=> { return connection.Configuration.TryGetAttributeValue<T>(cfgDomain, type, instanceName, attrib, missingValue); }, missingValue, parameterName);
         }
 
         public async Task<T> ReadCFGWithErrorHandling<T>(Func<Task<T>> func, T missingValue, string parameterName)
