@@ -7,7 +7,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
 {
     internal static class RefCoordSysItemFactory
     {
-        public static RefCoordSysItemEx GetRefCoordSysItemForJointAttachment(MechanicalUnitGroupViewModel mechanicalUnitGroup, MechanismViewModel mechanism, JointAttachmentInfo jointAttachementInfo)
+        public static RefCoordSysItemEx GetRefCoordSysItemForJointAttachment(MechanicalUnitGroupViewModel mechanicalUnitGroup, MechanismViewModel mechanism, JointAttachmentInfo jointAttachmentInfo)
         {
             if(ValleTia.GUISupport.AppConfiguration.FeatureLevel == ValleTia.GUISupport.FeatureLevel.Free)
             {
@@ -15,17 +15,17 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels.Utilities
             }
             
             RefCoordSysItemEx refCoordSysItem = null;
-            if (jointAttachementInfo.AttachToFlange == true)
+            if (jointAttachmentInfo.AttachToFlange == true)
             {
                 refCoordSysItem = new FlangeRefCoordSystemItem(mechanicalUnitGroup.Controller.SystemId, mechanism);
             }
-            else if (jointAttachementInfo.AttachToElbow == true)
+            else if (jointAttachmentInfo.AttachToElbow == true)
             {
                 refCoordSysItem = new ElbowJointRefCoordSystemItem(mechanicalUnitGroup.Controller.SystemId, mechanicalUnitGroup.Robot);
             }
             else
             {
-                refCoordSysItem = new JointRefCoordSystemItem(mechanicalUnitGroup.Controller.SystemId, mechanism, jointAttachementInfo.JointId);
+                refCoordSysItem = new JointRefCoordSystemItem(mechanicalUnitGroup.Controller.SystemId, mechanism, jointAttachmentInfo.JointId);
             }
             return refCoordSysItem;
         }
