@@ -26,7 +26,7 @@ namespace SafeMoveCommon.Math
         }
 
         /// <summary>Unit normal to the left of the direction (the inside of a counter-clockwise polygon).</summary>
-        public Vector2D CounterClockwizeNormal
+        public Vector2D CounterClockwiseNormal
         {
             get
             {

@@ -166,8 +166,8 @@ namespace SafeMoveCommon.Math
             for (int i = 0; i < n; i++)
             {
                 Vector2D prev = Points[(i + n - 1) % n], v = Points[i], next = Points[(i + 1) % n];
-                Vector2D n1 = new Line2D(prev, v).CounterClockwizeNormal * -orientation;
-                Vector2D n2 = new Line2D(v, next).CounterClockwizeNormal * -orientation;
+                Vector2D n1 = new Line2D(prev, v).CounterClockwiseNormal * -orientation;
+                Vector2D n2 = new Line2D(v, next).CounterClockwiseNormal * -orientation;
                 double denominator = 1 + n1.Dot(n2);
                 if (denominator <= Constants.EPS)
                     throw new ArgumentException("The polygon cannot be expanded at vertex " + i);

@@ -448,7 +448,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase.ViewModels
 
                     var connectingLine = new Line2D(v.Vector2D, next.Vector2D);
                     var centerOfLine = connectingLine.Start + connectingLine.Direction * (connectingLine.Length / 2);
-                    var newPoint = centerOfLine + connectingLine.CounterClockwizeNormal * 1e-3;
+                    var newPoint = centerOfLine + connectingLine.CounterClockwiseNormal * 1e-3;
 
                     Vertices.Insert(vindex + 1, new ZoneVertex(this, newPoint));
                 }

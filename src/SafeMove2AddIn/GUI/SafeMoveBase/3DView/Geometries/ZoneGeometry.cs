@@ -395,7 +395,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                 var p1 = polygon.Points[i];
                 var p2 = polygon.Points[(i + 1) % numberOfPoints];
                 var line = new Line2D(p1, p2);
-                line.Move(line.CounterClockwizeNormal * -maxDecalSize);
+                line.Move(line.CounterClockwiseNormal * -maxDecalSize);
                 var inters = polygon.Intersect(line, out bool onLine).ToArray();
                 if (!onLine && inters.Length <= 2)
                 {
@@ -437,7 +437,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.Geometries
                         scale = thisScale;
                         hitpoint = point;
                         vec = line.Direction;
-                        normal = line.CounterClockwizeNormal;
+                        normal = line.CounterClockwiseNormal;
                     }
 
                     if (scale == 1)

@@ -142,7 +142,7 @@ namespace SafeMove2AddIn.GUI.SafeMoveBase._3DView.EditBehavior.Zone
                     closest = dist;
                     closestPoint = close;
                     insertIndex = edge.EndIndex;
-                    closerNormal = edge.Line.CounterClockwizeNormal;
+                    closerNormal = edge.Line.CounterClockwiseNormal;
                 }
             }
 
