@@ -107,8 +107,10 @@ namespace SafeMove2AddIn.GUI.Windows
                 var text = node != null ? node.Text : ((WpfTreeHeader)key).Text;
                 if (item.Text != text)
                     item.Text = text;
-                if (node != null && IsBold(node) != (item.NodeFont != null))
-                    item.NodeFont = item.NodeFont == null ? boldFont ?? (boldFont = new System.Drawing.Font(treeView.Font, System.Drawing.FontStyle.Bold)) : null;
+                // A TreeNode without a font of its own returns the TreeView's font, so only the shared bold font counts as bold.
+                bool drawnBold = boldFont != null && item.NodeFont == boldFont;
+                if (node != null && IsBold(node) != drawnBold)
+                    item.NodeFont = drawnBold ? null : boldFont ?? (boldFont = new System.Drawing.Font(treeView.Font, System.Drawing.FontStyle.Bold));
                 if (node != null)
                     Fill(item.Nodes, node.Children, node.Children, true, false);
                 else
