@@ -51,7 +51,7 @@ namespace RobotStudioHost
             station.AddGraphicComponent(robot);
             station.AddGraphicComponent(positioner);
             station.Irc5Controllers.Add(controller);
-            station.ActiveTask = controller.AddTask(robot);
+            station.ActiveTask = controller.AddTask(robot, positioner);
             // The tool Gripper at ROB_1's flange; its tooldata tGripper (TCP 150 mm along the flange Z) is the active tool.
             var tool = CreateTool(robot.GetFlanges()[0].GlobalMatrix);
             station.AddGraphicComponent(tool);

@@ -89,11 +89,13 @@ namespace ABB.Robotics.RobotStudio.Stations
             return unit;
         }
 
-        /// <summary>Adds a motion task driving the mechanism (the mechanism's Task becomes this task).</summary>
-        public RsTask AddTask(Mechanism mechanism)
+        /// <summary>Adds a motion task driving the mechanism and the additional ones, such as external axes (each one's Task becomes this task).</summary>
+        public RsTask AddTask(Mechanism mechanism, params Mechanism[] additionalMechanisms)
         {
             var task = new RsTask(this, mechanism);
             mechanism.Task = task;
+            foreach (var additional in additionalMechanisms)
+                additional.Task = task;
             tasks.Add(task);
             return task;
         }
